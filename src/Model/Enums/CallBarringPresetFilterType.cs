@@ -1,0 +1,11 @@
+namespace RouterGuard.Model.Enums
+{
+    /// <summary>
+    /// Filter presets for the call barring overview.
+    /// </summary>
+    public enum CallBarringPresetFilterType
+    {
+        Automatic,
+        Manual,
+    }
+}

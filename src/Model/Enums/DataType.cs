@@ -1,0 +1,14 @@
+namespace RouterGuard.Model.Enums
+{
+    /// <summary>
+    /// Groups of router data that are fetched together.
+    /// </summary>
+    public enum DataType
+    {
+        Network,
+        Settings,
+        Wifi,
+        Calls,
+        BarringCalls
+    }
+}

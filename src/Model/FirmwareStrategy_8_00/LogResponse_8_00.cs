@@ -1,0 +1,13 @@
+using RouterGuard.Model.HTTP;
+using RouterGuard.Model.Results;
+using System.Xml.Serialization;
+
+namespace RouterGuard.Model.FirmwareStrategy_8_00
+{
+    [XmlRoot("DeviceLog")]
+    public class LogResponse_8_00
+    {
+        [XmlElement("Event")]
+        public LogEntryModel_8_00[] Logs { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RouterGuard.Model.Messages
+{
+    public class DeviceSearchFinished
+    {
+        public DeviceSearchFinished()
+        {
+        }
+    }
+}

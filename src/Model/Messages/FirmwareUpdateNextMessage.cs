@@ -1,0 +1,9 @@
+namespace RouterGuard.Model.Messages
+{
+    internal class FirmwareUpdateNextMessage
+    {
+        public FirmwareUpdateNextMessage()
+        {
+        }
+    }
+}

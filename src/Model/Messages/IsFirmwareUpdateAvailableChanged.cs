@@ -1,0 +1,9 @@
+namespace RouterGuard.Model.Messages
+{
+    class IsFirmwareUpdateAvailableChanged
+    {
+        public IsFirmwareUpdateAvailableChanged()
+        {
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace RouterGuard.Model.Messages
+{
+    public class LoginStateChanged
+    {
+        public bool IsLoggingIn { get; set; }
+
+        public LoginStateChanged(bool isloggingIn)
+        {
+            IsLoggingIn = isloggingIn;
+        }
+    }
+}

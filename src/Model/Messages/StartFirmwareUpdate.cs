@@ -1,0 +1,10 @@
+namespace RouterGuard.Model.Messages
+{
+    public class StartFirmwareUpdate
+    {
+        public StartFirmwareUpdate()
+        {
+
+        }
+    }
+}

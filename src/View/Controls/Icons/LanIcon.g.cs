@@ -1,0 +1,13 @@
+namespace RouterGuard.View.Controls.Icons {
+    
+    
+    /// <summary>
+    /// LanIcon
+    /// </summary>
+    public partial class LanIcon : System.Windows.Controls.UserControl {
+        
+        public LanIcon() {
+            InitializeComponent();
+        }
+    }
+}

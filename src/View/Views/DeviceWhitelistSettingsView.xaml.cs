@@ -1,0 +1,33 @@
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace RouterGuard.View.Views;
+
+/// <summary>
+/// Interaction logic for DeviceWhitelistSettingsView.xaml
+/// </summary>
+public partial class DeviceWhitelistSettingsView : UserControl
+{
+    public DeviceWhitelistSettingsView()
+    {
+        InitializeComponent();
+    }
+
+    /// <summary>
+    ///     The description is really long and after a restart it is cut off. This event handler makes sure that it gets
+    ///     resized so it is visible properly.
+    /// </summary>
+    /// <param name="sender"></param>
+    /// <param name="e"></param>
+    private void DataGrid_TargetUpdated(object sender, DataTransferEventArgs e)
+    {
+        // Column 1 is the description column, so the grid must have at least two columns.
+        var dataGrid = sender as DataGrid;
+        // The width goes to zero and a layout pass runs before the star width is set again, so the
+        // column is measured anew after each refresh.
+        dataGrid.Columns[1].Width = 0; //column must first be in 0 so stack overflow can be avoided
+        dataGrid.UpdateLayout();
+        // One star width fills the space that is left over.
+        dataGrid.Columns[1].Width = new DataGridLength(1, DataGridLengthUnitType.Star);
+    }
+}

@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+using NotificationItem = RouterGuard.Model.NotificationItem;
+
+namespace RouterGuard.View.Views;
+
+/// <summary>
+/// Interaction logic for NotificationSettingsView.xaml
+/// </summary>
+public partial class NotificationSettingsView : UserControl
+{
+    /// <summary>
+    /// Builds the notification settings view from its XAML layout.
+    /// </summary>
+    public NotificationSettingsView()
+    {
+        InitializeComponent();
+    }
+}
