@@ -1,5 +1,4 @@
 using AbLog.Commons.Interfaces;
-using RouterGuard.Model.File;
 using System;
 using System.Text.RegularExpressions;
 

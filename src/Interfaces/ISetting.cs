@@ -1,3 +1,4 @@
+using RouterGuard.Model;
 using RouterGuard.Model.Enums;
 using RouterGuard.Model.Settings;
 using System.Collections.Generic;

@@ -40,6 +40,11 @@ namespace RouterGuard.Model
 
         public bool ScamNumberServiceActive { get; set; }
 
+        /// <summary>
+        /// Where the scam number list is fetched from.
+        /// </summary>
+        public string ScamNumberEndpoint { get; set; } = Constants.ScamNumberEndpoint;
+
         public AppSettings(string path) : base(path)
         {
 

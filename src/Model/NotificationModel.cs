@@ -39,15 +39,12 @@ namespace RouterGuard.Model
         }
 
         /// <summary>
-        /// Only the four types listed are Critical; any new type defaults to Misc.
+        /// Only the type listed is Critical; any new type defaults to Misc.
         /// </summary>
         private NotificationLevel GetNotificationLevel(NotificationType type)
         {
             switch (type)
             {
-                case NotificationType.Preconditions:
-                case NotificationType.TooManyCallsForbidden:
-                case NotificationType.NewWifiUserDetected:
                 case NotificationType.NewDeviceDetected:
                     return NotificationLevel.Critical;
 

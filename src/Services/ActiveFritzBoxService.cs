@@ -129,7 +129,7 @@ public class ActiveFritzBoxService : IStartable
 		try
 		{
 			// Location must be set; a null Location throws, and the error is only logged.
-			Process.Start($"http://{this.Location.Host}/?sid={this.SessionId}&lp={openRouterLink.SubPage}");
+			Process.Start(new ProcessStartInfo($"http://{this.Location.Host}/?sid={this.SessionId}&lp={openRouterLink.SubPage}") { UseShellExecute = true });
 		}
 		catch (Exception ex)
 		{
@@ -282,7 +282,7 @@ public class ActiveFritzBoxService : IStartable
 		return _firmwareStrategy.IsValidLogResponse(response);
 	}
 
-	internal (List<ILogEntry>, bool?) ProcessLogResponse(string response, IAbLog logTypesLog)
+	internal (List<ILogEntry> result, bool? extendedWifiLoggingResult) ProcessLogResponse(string response, IAbLog logTypesLog)
 	{
 		return _firmwareStrategy.ProcessLogResponse(response, logTypesLog);
 	}

@@ -40,11 +40,11 @@ public class AvmWebsiteAccessService : IStartable
 		// Only German gets the German page; every other language gets the English one.
 		if (_language.IsGermanSelected)
 		{
-			Process.Start("https://avm.de/service/downloads/online-update/");
+			Process.Start(new ProcessStartInfo("https://avm.de/service/downloads/online-update/") { UseShellExecute = true });
 		}
 		else
 		{
-			Process.Start("https://en.avm.de/service/downloads/online-update/");
+			Process.Start(new ProcessStartInfo("https://en.avm.de/service/downloads/online-update/") { UseShellExecute = true });
 		}
 	}
 }

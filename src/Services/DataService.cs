@@ -1293,7 +1293,7 @@ namespace RouterGuard.Services
         private void RefreshUpdateAvailableInfo(string infoResponse)
         {
             var jsonData = new JsonData(_log, infoResponse);
-            var isUpdateAvailable = jsonData.ReadBoolSetting("data.fritzos.isUpdateAvail");
+            var isUpdateAvailable = jsonData.ReadBoolSetting("data.fritzos.isUpdateAvail", false);
 
             if (isUpdateAvailable && IsFirmwareUpdateAvailable == false)
             {
@@ -1408,7 +1408,6 @@ namespace RouterGuard.Services
                         case DataCallType.Info:
                         case DataCallType.MyFritz:
                         case DataCallType.Log:
-                        case DataCallType.UserSettings:
                             var jsonData = new JsonData(_log, response);
 
                             if (setting is SettingBase settingChild)

@@ -1,6 +1,6 @@
-using AlbeLix.Helper;
-using AlbeLix.Models;
-using CytaLin.Commons.Interfaces;
+using AbCommons.Helper;
+using AbCommons.Models;
+using AbLog.Commons.Interfaces;
 using Autofac;
 using Easy.MessageHub;
 using RouterGuard.Interfaces;
@@ -24,7 +24,7 @@ namespace RouterGuard.Services;
 /// </summary>
 public class StorageService : IStartable
 {
-    private readonly ICytaLin _log;
+    private readonly IAbLog _log;
 
     private readonly IMessageHub _messageHub;
     private readonly AppInformation _appInformation;
@@ -45,7 +45,7 @@ public class StorageService : IStartable
     /// </summary>
     private static readonly object _storageLock = new();
 
-    public StorageService(ICytaLin log, IMessageHub messageHub, AppInformation appInformation)
+    public StorageService(IAbLog log, IMessageHub messageHub, AppInformation appInformation)
     {
         _log = log;
         _messageHub = messageHub;
@@ -424,8 +424,6 @@ public class StorageService : IStartable
         switch (settingType)
         {
             case SettingType.FirewallStealthMode:
-            case SettingType.FirmwareAutoUpdate:
-            case SettingType.PublicAccessProtected:
                 currentValue = true;
                 break;
             default:

@@ -1,4 +1,4 @@
-using CytaLin.Commons.Interfaces;
+using AbLog.Commons.Interfaces;
 using Easy.MessageHub;
 using RouterGuard.Model.Messages;
 
@@ -6,10 +6,10 @@ namespace RouterGuard.Services;
 
 public class TelemetryService
 {
-    private readonly ICytaLin _log;
+    private readonly IAbLog _log;
     private readonly IMessageHub _messageHub;
 
-    public TelemetryService(ICytaLin log, IMessageHub messageHub)
+    public TelemetryService(IAbLog log, IMessageHub messageHub)
     {
         _log = log;
         _messageHub = messageHub;

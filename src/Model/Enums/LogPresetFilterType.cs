@@ -9,6 +9,7 @@ namespace RouterGuard.Model.Enums
         SuccessfulExternalLogins = 1,
         FailedExternalLogins = 2,
         NewDeviceDetected = 3,
-        Wifi = 4
+        Wifi = 4,
+        All = 5
     }
 }

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using AbLog.Commons.Interfaces;
-using RouterGuard.Exceptions;
 using RouterGuard.Helper;
 using RouterGuard.Interfaces;
 using RouterGuard.Model.HTTP;
-using RouterGuard.Model.Json;
 using RouterGuard.Services;
 
 namespace RouterGuard.Model.FirmwareStrategy_7_50;

@@ -2,7 +2,6 @@ using AbLog.Commons.Interfaces;
 using RouterGuard.Interfaces;
 using RouterGuard.Model.Enums;
 using RouterGuard.Model.Settings;
-using RouterGuard.Model.Results;
 using RouterGuard.Services;
 using RouterGuard.Helper;
 using AbCommons.Helper;

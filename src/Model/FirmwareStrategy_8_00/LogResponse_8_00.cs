@@ -1,5 +1,4 @@
 using RouterGuard.Model.HTTP;
-using RouterGuard.Model.Results;
 using System.Xml.Serialization;
 
 namespace RouterGuard.Model.FirmwareStrategy_8_00

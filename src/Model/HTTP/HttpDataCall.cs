@@ -1,4 +1,5 @@
 using RouterGuard.Model.Enums;
+using RouterGuard.Model.Messages;
 
 namespace RouterGuard.Model.HTTP
 {

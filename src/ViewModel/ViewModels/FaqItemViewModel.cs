@@ -77,7 +77,7 @@ public class FaqItemViewModel : BaseViewModel
         {
             // A failure to start the link, including a null link, is logged and not passed on to
             // the UI.
-            Process.Start(Link);
+            Process.Start(new ProcessStartInfo(Link) { UseShellExecute = true });
         }
         catch (Exception e)
         {
