@@ -47,6 +47,7 @@ namespace RouterGuard
         public static bool TestTrial7Mode { get; protected set; }
         public static bool TestTrialRunsFewDaysMode { get; set; }
         public static bool IsLanvenex { get; private set; }
+        public static bool IsCobi { get; private set; }
 
         protected override void AbstractApplication_Startup(object sender, StartupEventArgs e)
         {

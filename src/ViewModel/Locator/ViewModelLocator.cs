@@ -3,6 +3,7 @@ using RouterGuard.ViewModel.ViewModels;
 using System;
 using System.ComponentModel;
 using System.Windows;
+using IContainer = Autofac.IContainer;
 
 namespace RouterGuard.ViewModel.Locator {
 	/// <summary>

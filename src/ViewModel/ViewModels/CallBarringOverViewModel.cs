@@ -119,8 +119,8 @@ namespace RouterGuard.ViewModel.ViewModels
 
         protected override void SubscribeToMessages()
         {
-            // Any published AppSettings can change the scam flag, so the bound toggle is re-read.
-            _messageHub.Subscribe<AppSettings>(x => InvokePropertyChanged(nameof(ScamNumberServiceActive)));
+            // Any settings change can include the scam flag, so the bound toggle is re-read.
+            _messageHub.Subscribe<AppSettingsChanged>(x => InvokePropertyChanged(nameof(ScamNumberServiceActive)));
             base.SubscribeToMessages();
         }
 

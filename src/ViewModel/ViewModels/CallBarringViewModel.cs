@@ -5,6 +5,7 @@ using AbLog.Commons;
 using AbLog.Commons.Interfaces;
 using Easy.MessageHub;
 using PS.FritzBox.API.FritzBox;
+using RouterGuard.Model;
 using RouterGuard.Model.Enums;
 using RouterGuard.Model.Messages;
 using System.Collections.Generic;
@@ -79,9 +80,9 @@ namespace RouterGuard.ViewModel.ViewModels
 
         private void Initialize()
         {
-            // The type comes only from the name: a "ROG_" prefix marks an entry as added by hand,
-            // and anything else counts as added automatically.
-            _type = Name.StartsWith("ROG_") ? CallBarringType.Manual : CallBarringType.Automatic;
+            // The type comes only from the name: the scam number prefix marks an entry as added
+            // automatically from the scam list, and anything else counts as added by hand.
+            _type = Name.StartsWith(Constants.ScamNumberPrefix) ? CallBarringType.Automatic : CallBarringType.Manual;
         }
 
         private bool CanUnblockNumber(object obj)

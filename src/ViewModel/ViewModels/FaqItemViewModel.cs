@@ -23,6 +23,7 @@ public class FaqItemViewModel : BaseViewModel
     private readonly FaqType _faq;
     private readonly string _openInUi;
     private readonly IMessageHub _messageHub;
+    private bool _isExpanded;
 
     public FaqType Faq => _faq;
     /// <summary>
@@ -37,7 +38,7 @@ public class FaqItemViewModel : BaseViewModel
     /// </summary>
     public string Link => Application.Current.FindResource(_translationPrefix + Enum.GetName(typeof(FaqType), _faq) + ".Link") as string;
 
-    public bool IsExpanded { get; set; }
+    public bool IsExpanded { get => _isExpanded; set => SetProperty(ref _isExpanded, value); }
     public bool ShowLink { get; }
     public bool ShowOpenIn { get; }
 

@@ -317,7 +317,7 @@ namespace RouterGuard.ViewModel.ViewModels
 
         private void DataRefreshed(DataRefreshed obj)
         {
-            if (obj.DataType == FritzBoxDataType.Devices)
+            if (obj.DataType == DataType.Network)
             {
                 UpdateIgnoredNetworkDevices();
             }

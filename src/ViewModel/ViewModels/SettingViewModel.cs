@@ -74,14 +74,10 @@ namespace RouterGuard.ViewModel.ViewModels
         {
             get
             {
-                // LTE and UMTS values are shown as they come; WifiEncryption is translated only
-                // for the 7_10 firmware setting; every other type treats UIValue as a translation
-                // key suffix.
+                // WifiEncryption is translated only for the 7_10 firmware setting; every other type
+                // treats UIValue as a translation key suffix.
                 switch (SettingType)
                 {
-                    case SettingType.DataLTE:
-                    case SettingType.UMTS:
-                        return _setting.UIValue;
                     case SettingType.WifiEncryption:
                         if (_setting is WifiEncryptionSetting_7_10)
                         {
