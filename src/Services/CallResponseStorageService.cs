@@ -69,7 +69,7 @@ namespace RouterGuard.Services
             var list = new LimitedSizeStack<Tuple<DateTime, object>>(10);
 
             var oldValues = _storageEndpoint[dataCallType].Read();
-            foreach (var oldValue in oldValues)
+            foreach (var oldValue in Enumerable.Reverse(oldValues))
             {
                 list.Push(oldValue);
             }

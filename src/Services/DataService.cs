@@ -461,6 +461,7 @@ namespace RouterGuard.Services
                 UpdateSessionIdAndRefreshData();
 
                 _timer.Interval = TimeSpan.FromMinutes(_appSettings.PollingInterval).TotalMilliseconds;
+                _timer.Elapsed -= UpdateDataThroughTimer;
                 _timer.Elapsed += UpdateDataThroughTimer;
                 _timer.Start();
             }
