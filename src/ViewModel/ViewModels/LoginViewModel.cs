@@ -127,7 +127,15 @@ public class LoginViewModel : RouterGuardBaseViewModel
     {
         _log?.Info("[CMD] Login clicked");
         SetLoggingIn(true);
-        ShowResult(await TryLoginAsync(IpAddress, !_activeFritzBoxService.IsDeviceSet, true));
+        try
+        {
+            ShowResult(await TryLoginAsync(IpAddress, !_activeFritzBoxService.IsDeviceSet, true));
+        }
+        catch (Exception e)
+        {
+            _log?.Error("Error while logging in", e);
+        }
+
         SetLoggingIn(false);
     }
 
@@ -151,13 +159,21 @@ public class LoginViewModel : RouterGuardBaseViewModel
         Password = password;
 
         var until = DateTime.UtcNow.AddMinutes(_appSettings.TryToConnectDurationMin);
-        SessionIdStatus? status;
-        while ((status = await TryLoginAsync(connection.IPAddress, true, hasCredentials)) == SessionIdStatus.NetworkError && DateTime.UtcNow < until)
+        try
         {
-            await Task.Delay(_retryInterval);
+            SessionIdStatus? status;
+            while ((status = await TryLoginAsync(connection.IPAddress, true, hasCredentials)) == SessionIdStatus.NetworkError && DateTime.UtcNow < until)
+            {
+                await Task.Delay(_retryInterval);
+            }
+
+            ShowResult(status);
+        }
+        catch (Exception e)
+        {
+            _log?.Error("Error while connecting to the stored router", e);
         }
 
-        ShowResult(status);
         SetLoggingIn(false);
     }
 

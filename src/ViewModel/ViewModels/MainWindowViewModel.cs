@@ -125,6 +125,8 @@ namespace RouterGuard.ViewModel.ViewModels
             _messageHub.Subscribe<NotificationsDeleted>(obj => InvokePropertyChanged(nameof(ShowNotificationIconMarker)));
             _messageHub.Subscribe<NotificationRead>(obj => InvokePropertyChanged(nameof(ShowNotificationIconMarker)));
             _messageHub.Subscribe<NotificationShown>(obj => InvokePropertyChanged(nameof(ShowNotificationIconMarker)));
+            // The history is loaded on StorageReady, before this handler runs.
+            _messageHub.Subscribe<StorageReady>(obj => InvokePropertyChanged(nameof(ShowNotificationIconMarker)));
         }
 
 
