@@ -1,6 +1,7 @@
 using AbCommons.Helper;
 using Easy.MessageHub;
 using RouterGuard.Helper;
+using RouterGuard.Model;
 using RouterGuard.Model.Enums;
 using RouterGuard.Model.FirmwareStrategy_7_50;
 using RouterGuard.Model.Messages;
@@ -37,6 +38,33 @@ namespace RouterGuard.Tests
 
             otherHub.Publish(new Connect("uuid:" + Guid.NewGuid(), new List<IPAddress>()));
             Assert.False(reopened.GetIgnoredSetting(SettingType.FirewallStealthMode, skipCache: true));
+        }
+
+        [Fact]
+        public void IgnoredDevicesNotificationsAndOwnAddressesArePerRouter()
+        {
+            var hub = new MessageHub();
+            var storage = TestSupport.CreateStorageService(hub);
+            var ownAddress = IPAddress.Parse("192.168.178.21");
+            hub.Publish(new Connect("uuid:" + Guid.NewGuid(), new List<IPAddress> { ownAddress }));
+
+            hub.Publish(new IgnoreDevice(new NetworkDevice { Mac = "aa:bb:cc:dd:ee:ff", Name = "TV" }, true));
+            hub.Publish(new IgnoreNotification(NotificationType.SuccessfulLogin, true));
+            var notification = new NotificationModel(NotificationType.FailedLogin) { Guid = Guid.NewGuid(), DateTime = DateTime.Now };
+            storage.AddNotificationModel(notification);
+            notification.IsRead = true;
+            hub.Publish(new NotificationRead(notification));
+
+            Assert.True(storage.GetIgnoredDevice("aa:bb:cc:dd:ee:ff", skipCache: true));
+            Assert.True(storage.GetIgnoredNotification(NotificationType.SuccessfulLogin, skipCache: true));
+            Assert.True(Assert.Single(storage.GetNotificationModels(true)).IsRead);
+            var ownLogin = new LogEntryModel_7_50 { IPAddress = "192.168.178.21", DateTime = DateTime.Now.AddMinutes(1) };
+            Assert.True(storage.IsLogEntryFromOwnIPAddress(ownLogin));
+
+            hub.Publish(new UpdateIPHistory(new List<IPAddress> { ownAddress }, new List<IPAddress>(), DateTime.Now));
+            ownLogin.DateTime = DateTime.Now.AddHours(1);
+            Assert.False(storage.IsLogEntryFromOwnIPAddress(ownLogin));
+            Assert.False(Assert.Single(storage.GetIPHistories(true)).IsRunning);
         }
 
         [Fact]
