@@ -61,7 +61,7 @@ namespace RouterGuard
                 builder.RegisterInstance(Application.Current.Dispatcher).ExternallyOwned();
 
                 // Services
-                builder.RegisterType<TelemetryService>().SingleInstance().AsSelf();
+                builder.RegisterType<TelemetryService>().SingleInstance().AsSelf().AutoActivate();
                 // IStartable singletons are created and started during Build. AsSelf lets App
                 // resolve that same started instance by its class.
                 builder.RegisterType<DeviceSearchService>().SingleInstance().As<IStartable>().AsSelf();

@@ -289,7 +289,7 @@ namespace RouterGuard.Services
     {
       // Only the first device refresh sets the flag, so later device refreshes do not re-trigger
       // the log check.
-      if (obj.DataType == MonitoringType.Devices && !NetworkDevicesReady) NetworkDevicesReady = true;
+      if (obj.DataType == DataType.Network && !NetworkDevicesReady) NetworkDevicesReady = true;
     }
 
     private void ShowLogNotifications()
@@ -360,11 +360,11 @@ namespace RouterGuard.Services
     private void UpdateStatusTrayIcon()
     {
       var isConfigured = _activeFritzBoxService.IsDeviceSet;
-      var notificationsOk = _dataService.ServiceState == ServiceState.Ok;
+      var notificationsOk = _dataService.ServiceState == ServiceState.Started;
 
       var monitoringStatus = MonitoringStatus.Inactive;
       // Unconfigured always shows Inactive regardless of service state.
-      if (isConfigured) monitoringStatus = notificationsOk ? MonitoringStatus.Ok : MonitoringStatus.Problem;
+      if (isConfigured) monitoringStatus = notificationsOk ? MonitoringStatus.Active : MonitoringStatus.Interrupted;
 
       UpdateStatusTrayIcon(monitoringStatus);
     }

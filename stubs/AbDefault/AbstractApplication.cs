@@ -2,11 +2,12 @@
 using AbCommons.Interfaces;
 using AbCommons.Models;
 using AbLanguage;
+using AbNotification;
 using AbLog.Commons.Interfaces;
 
 namespace AbDefault
 {
-    public class AbstractApplication
+    public partial class AbstractApplication
 #if !NO_WPF
         : System.Windows.Application
 #endif
@@ -20,5 +21,9 @@ namespace AbDefault
         public static Language Language { get; protected set; }
 
         public static bool MinimizedMode { get; protected set; }
+
+        public static NotificationManager NotificationManager { get; protected set; }
+
+        public static bool TestTrial15Mode { get; protected set; }
     }
 }

@@ -22,7 +22,7 @@ namespace AbLanguage.Commons.Interfaces
 
 namespace AbLanguage
 {
-    public class Language
+    public partial class Language
     {
         private readonly Dictionary<string, string> _texts = new Dictionary<string, string>();
 

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using NotificationItem = RouterGuard.Model.NotificationItem;
 
 namespace RouterGuard.View.Views;
 
