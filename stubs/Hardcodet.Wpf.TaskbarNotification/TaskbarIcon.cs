@@ -1,8 +1,10 @@
 // Stand-in for the Hardcodet.Wpf.TaskbarNotification library: a WPF tray icon that hands on to Windows Forms' NotifyIcon.
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
+using System.Windows.Interop;
 
 namespace Hardcodet.Wpf.TaskbarNotification
 {
@@ -29,6 +31,11 @@ namespace Hardcodet.Wpf.TaskbarNotification
                 {
                     ContextMenu.Placement = PlacementMode.MousePoint;
                     ContextMenu.IsOpen = true;
+                    // The menu's popup must be the foreground window, or a click elsewhere does not close it.
+                    if (PresentationSource.FromVisual(ContextMenu) is HwndSource source)
+                    {
+                        SetForegroundWindow(source.Handle);
+                    }
                 }
             };
         }
@@ -55,6 +62,9 @@ namespace Hardcodet.Wpf.TaskbarNotification
         }
 
         public ICommand DoubleClickCommand { get; set; }
+
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
 
         public void Dispose()
         {
