@@ -16,14 +16,14 @@ namespace RouterGuard.Tests
             FirmwareStrategyFactory.GetFirmwareStrategy(version, TestSupport.Log, TestSupport.CreateStorageService(), null);
 
         [Theory]
-        [InlineData(8.02, typeof(FirmwareStrategy_8_00))]
-        [InlineData(8.01, typeof(FirmwareStrategy_7_50))]
-        [InlineData(7.39, typeof(FirmwareStrategy_7_50))]
-        [InlineData(7.38, typeof(FirmwareStrategy_7_10))]
-        [InlineData(null, typeof(FirmwareStrategy_7_10))]
-        public void FirmwareVersionPicksStrategy(double? version, Type expected)
+        [InlineData(8.02, nameof(FirmwareStrategy_8_00))]
+        [InlineData(8.01, nameof(FirmwareStrategy_7_50))]
+        [InlineData(7.39, nameof(FirmwareStrategy_7_50))]
+        [InlineData(7.38, nameof(FirmwareStrategy_7_10))]
+        [InlineData(null, nameof(FirmwareStrategy_7_10))]
+        public void FirmwareVersionPicksStrategy(double? version, string expected)
         {
-            Assert.IsType(expected, Strategy(version));
+            Assert.Equal(expected, Strategy(version).GetType().Name);
         }
 
         [Fact]
