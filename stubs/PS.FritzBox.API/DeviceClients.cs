@@ -49,16 +49,6 @@ namespace PS.FritzBox.API
     public class XUpdateInfo
     {
         public AutoUpdateMode AutoUpdateMode { get; set; }
-
-        public string UpdateTime { get; set; }
-
-        public string LastFwVersion { get; set; }
-
-        public string LastInfoUrl { get; set; }
-
-        public string CurrentFwVersion { get; set; }
-
-        public string UpdateSuccessful { get; set; }
     }
 
     public class UserInterfaceClient
@@ -76,12 +66,7 @@ namespace PS.FritzBox.API
             var mode = SoapClient.Get(result, "NewX_AVM-DE_AutoUpdateMode");
             return new XUpdateInfo
             {
-                AutoUpdateMode = Enum.TryParse(mode, true, out AutoUpdateMode parsed) ? parsed : AutoUpdateMode.Off,
-                UpdateTime = SoapClient.Get(result, "NewX_AVM-DE_UpdateTime"),
-                LastFwVersion = SoapClient.Get(result, "NewX_AVM-DE_LastFwVersion"),
-                LastInfoUrl = SoapClient.Get(result, "NewX_AVM-DE_LastInfoUrl"),
-                CurrentFwVersion = SoapClient.Get(result, "NewX_AVM-DE_CurrentFwVersion"),
-                UpdateSuccessful = SoapClient.Get(result, "NewX_AVM-DE_UpdateSuccessful")
+                AutoUpdateMode = Enum.TryParse(mode, true, out AutoUpdateMode parsed) ? parsed : AutoUpdateMode.Off
             };
         }
     }

@@ -24,19 +24,7 @@ namespace PS.FritzBox.API.LANDevice
             return new WLANInfo
             {
                 Enabled = SoapClient.ToBool(SoapClient.Get(result, "NewEnable")),
-                Status = SoapClient.Get(result, "NewStatus"),
-                Config = new WLANConfig
-                {
-                    SSID = SoapClient.Get(result, "NewSSID"),
-                    BeaconType = SoapClient.Get(result, "NewBeaconType"),
-                    Channel = SoapClient.ToInt(SoapClient.Get(result, "NewChannel")),
-                    BSSID = SoapClient.Get(result, "NewBSSID"),
-                    MACAddressControlEnabled = SoapClient.ToBool(SoapClient.Get(result, "NewMACAddressControlEnabled")),
-                    Standard = SoapClient.Get(result, "NewStandard"),
-                    BasicEncryptionModes = SoapClient.Get(result, "NewBasicEncryptionModes"),
-                    BasicAuthenticationMode = SoapClient.Get(result, "NewBasicAuthenticationMode"),
-                    MaxBitRate = SoapClient.Get(result, "NewMaxBitRate")
-                }
+                Config = new WLANConfig { SSID = SoapClient.Get(result, "NewSSID") }
             };
         }
 
@@ -50,10 +38,6 @@ namespace PS.FritzBox.API.LANDevice
             var result = await _soap.InvokeAsync("GetSecurityKeys").ConfigureAwait(false);
             return new SecurityKeyConfig
             {
-                WEPKey0 = SoapClient.Get(result, "NewWEPKey0"),
-                WEPKey1 = SoapClient.Get(result, "NewWEPKey1"),
-                WEPKey2 = SoapClient.Get(result, "NewWEPKey2"),
-                WEPKey3 = SoapClient.Get(result, "NewWEPKey3"),
                 PreSharedKey = SoapClient.Get(result, "NewPreSharedKey"),
                 KeyPassphrase = SoapClient.Get(result, "NewKeyPassphrase")
             };
@@ -62,8 +46,7 @@ namespace PS.FritzBox.API.LANDevice
         public Task SetSecurityKeysAsync(SecurityKeyConfig config)
         {
             return _soap.InvokeAsync("SetSecurityKeys",
-                ("NewWEPKey0", config.WEPKey0), ("NewWEPKey1", config.WEPKey1),
-                ("NewWEPKey2", config.WEPKey2), ("NewWEPKey3", config.WEPKey3),
+                ("NewWEPKey0", ""), ("NewWEPKey1", ""), ("NewWEPKey2", ""), ("NewWEPKey3", ""),
                 ("NewPreSharedKey", config.PreSharedKey), ("NewKeyPassphrase", config.KeyPassphrase));
         }
     }
@@ -85,18 +68,10 @@ namespace PS.FritzBox.API.LANDevice
     }
 
     /// <summary>
-    /// In and out arguments of Get/SetSecurityKeys; unset keys are sent empty.
+    /// In and out arguments of Get/SetSecurityKeys; the WEP keys are sent empty.
     /// </summary>
     public class SecurityKeyConfig
     {
-        public string WEPKey0 { get; set; }
-
-        public string WEPKey1 { get; set; }
-
-        public string WEPKey2 { get; set; }
-
-        public string WEPKey3 { get; set; }
-
         public string PreSharedKey { get; set; }
 
         public string KeyPassphrase { get; set; }
@@ -106,30 +81,12 @@ namespace PS.FritzBox.API.LANDevice
     {
         public bool Enabled { get; set; }
 
-        public string Status { get; set; }
-
         public WLANConfig Config { get; set; }
     }
 
     public class WLANConfig
     {
         public string SSID { get; set; }
-
-        public string BeaconType { get; set; }
-
-        public int Channel { get; set; }
-
-        public string BSSID { get; set; }
-
-        public bool MACAddressControlEnabled { get; set; }
-
-        public string Standard { get; set; }
-
-        public string BasicEncryptionModes { get; set; }
-
-        public string BasicAuthenticationMode { get; set; }
-
-        public string MaxBitRate { get; set; }
     }
 
     public class HostsClient

@@ -12,15 +12,9 @@ namespace PS.FritzBox.API.SOAP
 {
     public class SoapFaultException : Exception
     {
-        public int ErrorCode { get; }
-
-        public string ErrorDescription { get; }
-
         public SoapFaultException(int errorCode, string errorDescription)
             : base($"UPnPError {errorCode}: {errorDescription}")
         {
-            ErrorCode = errorCode;
-            ErrorDescription = errorDescription;
         }
     }
 }
