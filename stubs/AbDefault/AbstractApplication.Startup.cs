@@ -113,6 +113,12 @@ namespace AbDefault
                 }
                 catch (JsonException)
                 {
+                    record = null;
+                }
+
+                // Unreadable, empty, or a first start after the last-seen date or today: first start unknown, no days left.
+                if (record == null || record.FirstStart.Date > record.LastSeen.Date || record.FirstStart.Date > DateTime.UtcNow.Date)
+                {
                     record = new TrialRecord { FirstStart = DateTime.MinValue, LastSeen = DateTime.UtcNow };
                 }
             }

@@ -7,13 +7,24 @@ namespace AbDefault.Model.TrialScreen
 {
     public class TrialScreenParameter
     {
+        private readonly int _limit;
+        private int _itemsLeft;
+
         public TrialScreenParameter(int itemsLeft, int maxItems)
         {
+            _limit = itemsLeft;
             ItemsLeft = itemsLeft;
             MaxItems = maxItems;
         }
 
-        public int ItemsLeft { get; set; }
+        /// <summary>
+        /// The count given at construction is the limit: setting may lower it, never raise it.
+        /// </summary>
+        public int ItemsLeft
+        {
+            get => _itemsLeft;
+            set => _itemsLeft = Math.Min(value, _limit);
+        }
 
         public int MaxItems { get; }
     }

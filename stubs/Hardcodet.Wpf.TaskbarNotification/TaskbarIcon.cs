@@ -16,10 +16,13 @@ namespace Hardcodet.Wpf.TaskbarNotification
     {
         private readonly System.Windows.Forms.NotifyIcon _notifyIcon = new System.Windows.Forms.NotifyIcon();
 
+        // Kept in a plain field, so the Icon setter may run on any thread.
+        private bool _visible = true;
+
         static TaskbarIcon()
         {
             VisibilityProperty.OverrideMetadata(typeof(TaskbarIcon), new FrameworkPropertyMetadata(Visibility.Visible,
-                (d, e) => ((TaskbarIcon)d)._notifyIcon.Visible = (Visibility)e.NewValue == Visibility.Visible));
+                (d, e) => ((TaskbarIcon)d)._notifyIcon.Visible = ((TaskbarIcon)d)._visible = (Visibility)e.NewValue == Visibility.Visible));
         }
 
         public TaskbarIcon()
@@ -46,7 +49,7 @@ namespace Hardcodet.Wpf.TaskbarNotification
             set
             {
                 _notifyIcon.Icon = value;
-                _notifyIcon.Visible = Visibility == Visibility.Visible;
+                _notifyIcon.Visible = _visible;
             }
         }
 

@@ -16,17 +16,7 @@ namespace Microsoft.Xaml.Behaviors
             OnAttached();
         }
 
-        public void Detach()
-        {
-            OnDetaching();
-            AssociatedObjectBase = null;
-        }
-
         protected virtual void OnAttached()
-        {
-        }
-
-        protected virtual void OnDetaching()
         {
         }
 
@@ -50,11 +40,6 @@ namespace Microsoft.Xaml.Behaviors
                 {
                     behavior.Attach(Owner);
                 }
-
-                foreach (Behavior behavior in e.OldItems ?? new Behavior[0])
-                {
-                    behavior.Detach();
-                }
             };
         }
 
@@ -64,7 +49,7 @@ namespace Microsoft.Xaml.Behaviors
     public static class Interaction
     {
         private static readonly DependencyProperty BehaviorsProperty =
-            DependencyProperty.RegisterAttached("ShadowBehaviors", typeof(BehaviorCollection), typeof(Interaction));
+            DependencyProperty.RegisterAttached("AttachedBehaviorCollection", typeof(BehaviorCollection), typeof(Interaction));
 
         public static BehaviorCollection GetBehaviors(DependencyObject obj)
         {
