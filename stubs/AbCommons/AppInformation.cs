@@ -1,6 +1,5 @@
 // Stand-in for the AbCommons library: program information read from the application settings.
 using System.Configuration;
-using System.Globalization;
 using AbCommons.Models;
 
 namespace AbCommons.Models
@@ -25,19 +24,9 @@ namespace AbCommons.Models
     {
         public string AppName { get; set; }
 
-        public string Title { get; set; }
-
-        public string CompanyName { get; set; }
-
-        public int Year { get; set; }
-
         public string PromoTag { get; set; }
 
         public string VersionString { get; set; }
-
-        public int AppId { get; set; }
-
-        public double Price { get; set; }
 
         public bool DebugMode { get; set; }
 
@@ -55,20 +44,11 @@ namespace AbCommons.Factories
         {
             string Get(string name) => properties[name]?.DefaultValue as string;
 
-            int.TryParse(Get("Year"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var year);
-            int.TryParse(Get("AppId"), NumberStyles.Integer, CultureInfo.InvariantCulture, out var appId);
-            double.TryParse(Get("Price"), NumberStyles.Float, CultureInfo.InvariantCulture, out var price);
-
             return new AppInformation
             {
                 AppName = Get("AppName"),
-                Title = Get("Title"),
-                CompanyName = Get("CompanyName"),
-                Year = year,
                 PromoTag = Get("PromoTag"),
-                VersionString = Get("Version"),
-                AppId = appId,
-                Price = price
+                VersionString = Get("Version")
             };
         }
     }

@@ -37,8 +37,7 @@ namespace AbLog.Commons.Enumerations
         Debug,
         Info,
         Warn,
-        Error,
-        Off
+        Error
     }
 }
 

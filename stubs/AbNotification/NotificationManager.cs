@@ -22,12 +22,6 @@ namespace AbNotification.Model
 {
     public class NotificationClosedEventArgs : EventArgs
     {
-        public NotificationClosedEventArgs(int messageId)
-        {
-            MessageId = messageId;
-        }
-
-        public int MessageId { get; }
     }
 }
 
@@ -45,7 +39,7 @@ namespace AbNotification
     /// </summary>
     public class NotificationManager
     {
-        private readonly Queue<(ICustomNotification Notification, int? Duration, int MessageId, int FadeDuration)> _queue = new();
+        private readonly Queue<(ICustomNotification Notification, int? Duration, int FadeDuration)> _queue = new();
         private Window _window;
         private DispatcherTimer _timer;
 
@@ -57,7 +51,7 @@ namespace AbNotification
         /// </summary>
         public void AddNotification(ICustomNotification notification, int? duration, int messageId, int fadeDuration)
         {
-            _queue.Enqueue((notification, duration, messageId, fadeDuration));
+            _queue.Enqueue((notification, duration, fadeDuration));
             if (_window == null)
             {
                 ShowNext();
@@ -104,7 +98,7 @@ namespace AbNotification
             {
                 _timer?.Stop();
                 _window = null;
-                NotificationClosed?.Invoke(this, new NotificationClosedEventArgs(next.MessageId));
+                NotificationClosed?.Invoke(this, new NotificationClosedEventArgs());
                 ShowNext();
             };
 

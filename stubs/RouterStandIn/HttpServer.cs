@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 
 namespace RouterStandIn
 {
@@ -62,9 +63,9 @@ namespace RouterStandIn
             return new HttpResponse { Status = status, ContentType = contentType, Body = Encoding.UTF8.GetBytes(text) };
         }
 
-        public static HttpResponse Xml(string xml, int status = 200)
+        public static HttpResponse Xml(XElement element, int status = 200)
         {
-            return Text(xml, "text/xml; charset=\"utf-8\"", status);
+            return Text("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" + element, "text/xml; charset=\"utf-8\"", status);
         }
 
         public static HttpResponse NotFound()
@@ -150,7 +151,7 @@ namespace RouterStandIn
                     }
 
                     var reader = new BufferedStream(stream);
-                    var request = ReadRequest(reader, stream);
+                    var request = ReadRequest(reader);
                     if (request == null)
                     {
                         return;
@@ -176,7 +177,7 @@ namespace RouterStandIn
             }
         }
 
-        private static HttpRequest ReadRequest(Stream reader, Stream writer)
+        private static HttpRequest ReadRequest(Stream reader)
         {
             var head = new List<byte>();
             while (head.Count < 4 || head[^4] != '\r' || head[^3] != '\n' || head[^2] != '\r' || head[^1] != '\n')
@@ -218,12 +219,6 @@ namespace RouterStandIn
 
             if (request.Headers.TryGetValue("Content-Length", out var lengthText) && int.TryParse(lengthText, out var length) && length > 0)
             {
-                if (request.Headers.TryGetValue("Expect", out var expect) && expect.Equals("100-continue", StringComparison.OrdinalIgnoreCase))
-                {
-                    writer.Write(Encoding.ASCII.GetBytes("HTTP/1.1 100 Continue\r\n\r\n"));
-                    writer.Flush();
-                }
-
                 var body = new byte[length];
                 reader.ReadExactly(body);
                 request.Body = Encoding.UTF8.GetString(body);

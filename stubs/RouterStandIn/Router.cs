@@ -48,7 +48,7 @@ namespace RouterStandIn
                     case "--password": options.Password = Value(); break;
                     case "--http-port": options.HttpPort = int.Parse(Value()); break;
                     case "--tr64-port": options.Tr64Port = int.Parse(Value()); break;
-                    case "--security-port": case "--https-port": options.SecurityPort = int.Parse(Value()); break;
+                    case "--security-port": options.SecurityPort = int.Parse(Value()); break;
                     case "--ssdp-port": options.SsdpPort = int.Parse(Value()); break;
                     case "--data": options.DataDirectory = Value(); break;
                     case "--quiet": options.Log = null; break;
@@ -166,11 +166,6 @@ namespace RouterStandIn
 
             _sessions[sid] = DateTime.UtcNow;
             return true;
-        }
-
-        internal void EndSession(string sid)
-        {
-            _sessions.Remove(sid);
         }
 
         internal static string Md5Hex(byte[] data)

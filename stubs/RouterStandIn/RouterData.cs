@@ -76,9 +76,6 @@ namespace RouterStandIn
         public string Band { get; set; }
         public string Ssid { get; set; }
         public bool Enabled { get; set; }
-        public int Channel { get; set; }
-        public string Bssid { get; set; }
-        public string Standard { get; set; }
         public string Passphrase { get; set; }
         public string PreSharedKey { get; set; }
     }

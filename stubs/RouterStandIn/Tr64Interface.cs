@@ -43,13 +43,13 @@ namespace RouterStandIn
             switch (request.Path)
             {
                 case "/tr64desc.xml":
-                    return Xml(Description());
+                    return HttpResponse.Xml(Description());
                 case "/calllist.lua":
-                    return _router.IsValidSession(request.Param("sid")) ? Xml(CallList()) : HttpResponse.Forbidden();
+                    return _router.IsValidSession(request.Param("sid")) ? HttpResponse.Xml(CallList()) : HttpResponse.Forbidden();
                 case "/phonebook.lua":
-                    return _router.IsValidSession(request.Param("sid")) ? Xml(CallBarringBook()) : HttpResponse.Forbidden();
+                    return _router.IsValidSession(request.Param("sid")) ? HttpResponse.Xml(CallBarringBook()) : HttpResponse.Forbidden();
                 case "/devicelog.lua":
-                    return _router.IsValidSession(request.Param("sid")) ? Xml(DeviceLog()) : HttpResponse.Forbidden();
+                    return _router.IsValidSession(request.Param("sid")) ? HttpResponse.Xml(DeviceLog()) : HttpResponse.Forbidden();
             }
 
             return request.Method == "POST" && Services.ContainsKey(request.Path) ? Control(request) : HttpResponse.NotFound();
@@ -98,13 +98,13 @@ namespace RouterStandIn
 
                 var arguments = action.Elements().ToDictionary(e => e.Name.LocalName, e => e.Value);
                 var result = Invoke(request.Path, name, arguments);
-                return Xml(Envelope(new XElement(u + (name + "Response"), new XAttribute(XNamespace.Xmlns + "u", serviceType),
+                return HttpResponse.Xml(Envelope(new XElement(u + (name + "Response"), new XAttribute(XNamespace.Xmlns + "u", serviceType),
                     result.Select(r => new XElement(r.Name, r.Value)))));
             }
             catch (SoapError error)
             {
                 XNamespace control = "urn:dslforum-org:control-1-0";
-                return Xml(Envelope(new XElement(Soap + "Fault",
+                return HttpResponse.Xml(Envelope(new XElement(Soap + "Fault",
                     new XElement("faultcode", "s:Client"),
                     new XElement("faultstring", "UPnPError"),
                     new XElement("detail", new XElement(control + "UPnPError",
@@ -153,15 +153,7 @@ namespace RouterStandIn
                 case ("/upnp/control/deviceinfo", "X_AVM-DE_GetDeviceLogPath"):
                     return new() { ("NewDeviceLogPath", "/devicelog.lua?sid=" + _router.NewSession()) };
                 case ("/upnp/control/userif", "X_AVM-DE_GetInfo"):
-                    return new()
-                    {
-                        ("NewX_AVM-DE_AutoUpdateMode", data.Settings.AutoUpdateMode),
-                        ("NewX_AVM-DE_UpdateTime", string.Empty),
-                        ("NewX_AVM-DE_LastFwVersion", string.Empty),
-                        ("NewX_AVM-DE_LastInfoUrl", string.Empty),
-                        ("NewX_AVM-DE_CurrentFwVersion", _router.FirmwareDisplay),
-                        ("NewX_AVM-DE_UpdateSuccessful", "unknown")
-                    };
+                    return new() { ("NewX_AVM-DE_AutoUpdateMode", data.Settings.AutoUpdateMode) };
                 case ("/upnp/control/hosts", "X_AVM-DE_GetInfo"):
                     return new()
                     {
@@ -196,29 +188,12 @@ namespace RouterStandIn
                 switch (action)
                 {
                     case "GetInfo":
-                        return new()
-                        {
-                            ("NewEnable", wifi.Enabled ? "1" : "0"),
-                            ("NewStatus", wifi.Enabled ? "Up" : "Disabled"),
-                            ("NewSSID", wifi.Ssid),
-                            ("NewBeaconType", "11i"),
-                            ("NewChannel", wifi.Channel.ToString(CultureInfo.InvariantCulture)),
-                            ("NewBSSID", wifi.Bssid),
-                            ("NewMACAddressControlEnabled", data.Settings.MacFilter ? "1" : "0"),
-                            ("NewStandard", wifi.Standard),
-                            ("NewBasicEncryptionModes", "None"),
-                            ("NewBasicAuthenticationMode", "None"),
-                            ("NewMaxBitRate", "Auto")
-                        };
+                        return new() { ("NewEnable", wifi.Enabled ? "1" : "0"), ("NewSSID", wifi.Ssid) };
                     case "SetEnable":
                         wifi.Enabled = Argument("NewEnable") == "1";
                         return new();
                     case "GetSecurityKeys":
-                        return new()
-                        {
-                            ("NewWEPKey0", string.Empty), ("NewWEPKey1", string.Empty), ("NewWEPKey2", string.Empty), ("NewWEPKey3", string.Empty),
-                            ("NewPreSharedKey", wifi.PreSharedKey), ("NewKeyPassphrase", wifi.Passphrase)
-                        };
+                        return new() { ("NewPreSharedKey", wifi.PreSharedKey), ("NewKeyPassphrase", wifi.Passphrase) };
                     case "SetSecurityKeys":
                         // The bands of the main Wi-Fi share one key; the guest Wi-Fi has its own.
                         foreach (var network in data.Wifi.Where(w => w == wifi || (w.Band != "guest" && wifi.Band != "guest")))
@@ -235,7 +210,7 @@ namespace RouterStandIn
         }
 
         /// <summary>
-        /// Adds a &lt;contact&gt; to the call-barring list, or changes the one with its uniqueid.
+        /// Adds a &lt;contact&gt; to the call-barring list.
         /// </summary>
         private int SetCallBarringEntry(string contactXml)
         {
@@ -257,15 +232,8 @@ namespace RouterStandIn
             }
 
             var entries = _router.Data.CallBarring;
-            var entry = entries.FirstOrDefault(e => e.Id.ToString(CultureInfo.InvariantCulture) == Find("uniqueid"));
-            if (entry == null)
-            {
-                entry = new BarredNumber { Id = entries.Count == 0 ? 1 : entries.Max(e => e.Id) + 1 };
-                entries.Add(entry);
-            }
-
-            entry.Name = Find("realName") ?? string.Empty;
-            entry.Number = number;
+            var entry = new BarredNumber { Id = entries.Count == 0 ? 1 : entries.Max(e => e.Id) + 1, Name = Find("realName") ?? string.Empty, Number = number };
+            entries.Add(entry);
             return entry.Id;
         }
 
@@ -355,11 +323,6 @@ namespace RouterStandIn
                 new XAttribute(XNamespace.Xmlns + "s", Soap),
                 new XAttribute(Soap + "encodingStyle", "http://schemas.xmlsoap.org/soap/encoding/"),
                 new XElement(Soap + "Body", content));
-        }
-
-        private static HttpResponse Xml(XElement element, int status = 200)
-        {
-            return HttpResponse.Xml("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" + element, status);
         }
 
         private class SoapError : Exception

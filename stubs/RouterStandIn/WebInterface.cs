@@ -57,11 +57,7 @@ namespace RouterStandIn
             var sid = NoSession;
             var requestSid = request.Param("sid");
             var response = request.Param("response");
-            if (request.Param("logout") != null && requestSid != null)
-            {
-                _router.EndSession(requestSid);
-            }
-            else if (response != null)
+            if (response != null)
             {
                 var parts = response.Split('-', 2);
                 if (parts.Length == 2 && _challenges.Remove(parts[0]) && request.Param("username") == _router.Options.User &&
@@ -82,16 +78,10 @@ namespace RouterStandIn
                 _challenges.RemoveAt(0);
             }
 
-            var rights = sid == NoSession
-                ? new XElement("Rights")
-                : new XElement("Rights", new[] { "Dial", "App", "HomeAuto", "BoxAdmin", "Phone", "NAS" }
-                    .SelectMany(name => new[] { new XElement("Name", name), new XElement("Access", 2) }));
-            return Xml(new XElement("SessionInfo",
+            return HttpResponse.Xml(new XElement("SessionInfo",
                 new XElement("SID", sid),
                 new XElement("Challenge", challenge),
-                new XElement("BlockTime", 0),
-                rights,
-                new XElement("Users", new XElement("User", new XAttribute("last", 1), _router.Options.User))));
+                new XElement("Users", new XElement("User", _router.Options.User))));
         }
 
         /// <summary>
@@ -135,7 +125,7 @@ namespace RouterStandIn
                 _router.Data.Calls.Clear();
             }
 
-            return Json(Envelope("foncalls_list", sid, new { calls = _router.Data.Calls.Count }));
+            return HttpResponse.Text(string.Empty);
         }
 
         /// <summary>
@@ -157,45 +147,14 @@ namespace RouterStandIn
             return new HttpResponse { ContentType = "audio/x-wav", Body = Recording() };
         }
 
-        private object Envelope(string page, string sid, object data)
+        private static object Envelope(string page, string sid, object data)
         {
-            return new
-            {
-                pid = page,
-                hide = new { shareUsb = true, liveTv = true, faxSet = true, dectRdio = true, dectMail = true, mobile = true, rrd = false, ssoSet = false },
-                time = Array.Empty<string>(),
-                timeTillLogout = "1200",
-                data,
-                sid
-            };
+            return new { pid = page, hide = new { }, data, sid };
         }
 
         private object Info()
         {
-            var settings = _router.Data.Settings;
-            return new
-            {
-                naslink = "nas",
-                fritzos = new
-                {
-                    Productname = _router.Data.ModelName,
-                    NoPwd = false,
-                    nspver = _router.FirmwareVersion,
-                    isLabor = false,
-                    isUpdateAvail = settings.UpdateAvailable,
-                    showUpdate = settings.UpdateAvailable,
-                    FirmwareSigned = true,
-                    boxDate = DateTime.Now.ToString("HH:mm:ss dd.MM.yyyy", CultureInfo.InvariantCulture)
-                },
-                webdav = "1",
-                MANUAL_URL = "https://avm.de/service/handbuecher/",
-                AVM_URL = "https://avm.de",
-                language = "de",
-                usbconnect = "0",
-                SERVICEPORTAL_URL = "https://avm.de/service/",
-                comfort = new { func = Array.Empty<object>(), anyComfort = false },
-                NEWSLETTER_URL = "https://avm.de/newsletter/"
-            };
+            return new { fritzos = new { isUpdateAvail = _router.Data.Settings.UpdateAvailable } };
         }
 
         /// <summary>
@@ -208,35 +167,21 @@ namespace RouterStandIn
             var services = new List<object>();
             if (settings.HttpsRemoteAccess)
             {
-                services.Add(new { type = "HTTPS", description = "FRITZ!Box-Oberfläche", externPort = settings.HttpsPort, active = true });
+                services.Add(new { type = "HTTPS", description = "FRITZ!Box-Oberfläche", externPort = settings.HttpsPort });
             }
 
             if (settings.FtpsRemoteAccess)
             {
-                services.Add(new { type = "FTPS", description = "FTP", externPort = settings.FtpsPort, active = true });
+                services.Add(new { type = "FTPS", description = "FTP", externPort = settings.FtpsPort });
             }
 
             object encryption = _router.Family == FirmwareFamily.V7_10
-                ? new { enc = settings.EncryptionCode, name = settings.Encryption }
+                ? new { enc = settings.EncryptionCode }
                 : settings.Encryption;
             return new
             {
-                vcs = new[]
-                {
-                    new
-                    {
-                        visible = true,
-                        idx = "1",
-                        dsliface = new[] { "internet" },
-                        connections = Array.Empty<object>(),
-                        ports = Array.Empty<object>(),
-                        services,
-                        filters = new { stealthMode = settings.StealthMode, netBios = true, smtp = false, wpad = true, teredo = true }
-                    }
-                },
-                homenet = new { services = Array.Empty<object>() },
-                pwd = new { authMode = "user", twoFactor = settings.TwoFactor },
-                sushService = false,
+                vcs = new[] { new { visible = true, services, filters = new { stealthMode = settings.StealthMode } } },
+                pwd = new { twoFactor = settings.TwoFactor },
                 wlan = new { access = new { macFilter = settings.MacFilter, encryption } }
             };
         }
@@ -247,26 +192,10 @@ namespace RouterStandIn
         /// </summary>
         private object MfSet()
         {
-            var settings = _router.Data.Settings;
-            var data = new Dictionary<string, object>
-            {
-                ["mfEnabled"] = settings.MyFritz,
-                ["httpsEnabled"] = settings.HttpsRemoteAccess,
-                ["httpsPort"] = int.Parse(settings.HttpsPort, CultureInfo.InvariantCulture),
-                ["letsencryptEnabled"] = true,
-                ["mfEmail"] = "admin@example.org",
-                ["mfState"] = settings.MyFritz ? 1 : 0,
-                ["syncState"] = 0,
-                ["isPrivateIp"] = false,
-                ["opmode"] = "opmode_standard",
-                ["dyndnsAddr"] = "abcdef123456.myfritz.net"
-            };
-            if (_router.Family != FirmwareFamily.V7_10)
-            {
-                data["vcs"] = new[] { new { myfritz = new { isActive = settings.MyFritz } } };
-            }
-
-            return data;
+            var myFritz = _router.Data.Settings.MyFritz;
+            return _router.Family == FirmwareFamily.V7_10
+                ? new { mfEnabled = myFritz }
+                : new { mfEnabled = myFritz, vcs = new[] { new { myfritz = new { isActive = myFritz } } } };
         }
 
         /// <summary>
@@ -284,16 +213,9 @@ namespace RouterStandIn
                 var link = $"/help/help.lua?helppage=log_{entry.Id}";
                 return _router.Family == FirmwareFamily.V7_10
                     ? new[] { date, clock, entry.Message, entry.Id.ToString(CultureInfo.InvariantCulture), entry.Group, link }
-                    : (object)new { date, time = clock, msg = entry.Message, id = entry.Id, group = entry.Group, helplink = link, nohelp = 0 };
+                    : (object)new { date, time = clock, msg = entry.Message, id = entry.Id, helplink = link };
             }).ToList();
-            return new
-            {
-                log = entries,
-                filter = "0",
-                timestamp = (int)new DateTimeOffset(_router.StartedAt).ToUnixTimeSeconds(),
-                wlan = _router.Data.Settings.ExtendedWifiLogging,
-                wlanGuestPushmail = false
-            };
+            return new { log = entries, wlan = _router.Data.Settings.ExtendedWifiLogging };
         }
 
         /// <summary>
@@ -306,7 +228,6 @@ namespace RouterStandIn
             var old = _router.Family == FirmwareFamily.V7_10;
             var devices = _router.Data.Devices.Where(device => device.Connection != "lan").Select(device => new
             {
-                name = device.Name,
                 type = device.Connection == "guest" ? "guest" : "wlan",
                 ip = device.Ip,
                 mac = device.Mac,
@@ -315,48 +236,28 @@ namespace RouterStandIn
                     [device.Connection == "5" ? (old ? "5ghz" : "ghz5") : (old ? "24ghz" : "ghz24")] = new { mac = device.Mac }
                 }
             }).ToList();
-            return new { wlanSettings = new { ssid = main?.Ssid, psk = main?.Passphrase, isEnabled = main?.Enabled ?? false, knownWlanDevices = devices } };
+            return new { wlanSettings = new { ssid = main?.Ssid, psk = main?.Passphrase, knownWlanDevices = devices } };
         }
 
         private object WGuest()
         {
             var guest = _router.Data.Wifi.FirstOrDefault(wifi => wifi.Band == "guest");
-            return new { guestAccess = guest == null ? null : new { ssid = guest.Ssid, psk = guest.Passphrase, isEnabled = guest.Enabled ? "1" : "0" } };
+            return new { guestAccess = guest == null ? null : new { ssid = guest.Ssid, psk = guest.Passphrase } };
         }
 
         /// <summary>
-        /// 7.10 style sends ipv4/ipv6 as plain strings (RouterGuard's "OLD" shape), later styles as objects.
+        /// 7.10 style sends ipv4 as a plain string (RouterGuard's "OLD" shape), later styles as objects.
         /// </summary>
         private object NetDev()
         {
             var old = _router.Family == FirmwareFamily.V7_10;
-            object Device(NetworkDevice device, int index) => new
+            List<object> Devices(bool active) => _router.Data.Devices.Where(device => device.Active == active).Select(device => (object)new
             {
-                UID = "landevice" + (index + 1),
                 mac = device.Mac,
-                type = device.Connection == "lan" ? "ethernet" : "wlan",
                 name = device.Name,
-                port = device.Connection == "lan" ? "LAN 1" : "WLAN",
-                ipv4 = old ? device.Ip : (object)new { addrtype = "IPv4", ip = device.Ip },
-                ipv6 = old ? string.Empty : (object)new { addrtype = "IPv6", ip = string.Empty }
-            };
-            var devices = _router.Data.Devices.Select((device, index) => (device, item: Device(device, index))).ToList();
-            return new
-            {
-                initial = false,
-                ipclient = false,
-                isrepeater = false,
-                ispowerline = false,
-                nexusclient = false,
-                titledeviceadd = "Gerät hinzufügen",
-                titledevicedel = "Gerät entfernen",
-                backToPage = "/net/network.lua",
-                fbox_title = _router.Data.FriendlyName,
-                fbox = new { name = _router.Data.FriendlyName, ipv4 = "192.168.178.1" },
-                fbox_other = Array.Empty<object>(),
-                active = devices.Where(d => d.device.Active).Select(d => d.item).ToList(),
-                passive = devices.Where(d => !d.device.Active).Select(d => d.item).ToList()
-            };
+                ipv4 = old ? device.Ip : (object)new { ip = device.Ip }
+            }).ToList();
+            return new { active = Devices(true), passive = Devices(false) };
         }
 
         /// <summary>
@@ -393,11 +294,6 @@ namespace RouterStandIn
         private static HttpResponse Json(object value)
         {
             return HttpResponse.Text(JsonSerializer.Serialize(value), "application/json; charset=utf-8");
-        }
-
-        private static HttpResponse Xml(XElement element)
-        {
-            return HttpResponse.Xml("<?xml version=\"1.0\" encoding=\"utf-8\"?>\n" + element.ToString(SaveOptions.DisableFormatting));
         }
     }
 }
