@@ -16,10 +16,6 @@ namespace RouterStandIn
     {
         public string Method { get; set; }
         /// <summary>
-        /// Request target as sent (path and query), used by Digest auth.
-        /// </summary>
-        public string Target { get; set; }
-        /// <summary>
         /// Path with repeated leading slashes folded into one.
         /// </summary>
         public string Path { get; set; }
@@ -203,7 +199,6 @@ namespace RouterStandIn
             var request = new HttpRequest
             {
                 Method = requestLine[0].ToUpperInvariant(),
-                Target = target,
                 Path = "/" + Uri.UnescapeDataString(queryIndex < 0 ? target : target.Substring(0, queryIndex)).TrimStart('/'),
                 Query = HttpRequest.ParseUrlEncoded(queryIndex < 0 ? string.Empty : target.Substring(queryIndex + 1))
             };
