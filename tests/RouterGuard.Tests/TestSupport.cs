@@ -3,7 +3,7 @@ using AbLog.Commons.Interfaces;
 using Easy.MessageHub;
 using RouterGuard.Services;
 using System;
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Reflection;
 
@@ -31,12 +31,13 @@ namespace RouterGuard.Tests
             new(Log, hub ?? new MessageHub(), AppInformation);
 
         /// <summary>
-        /// Records every message of type T published on the hub.
+        /// Records every message of type T published on the hub, in a queue that can be read
+        /// while the hub still publishes on other threads.
         /// </summary>
-        public static List<T> Record<T>(this IMessageHub hub)
+        public static ConcurrentQueue<T> Record<T>(this IMessageHub hub)
         {
-            var messages = new List<T>();
-            hub.Subscribe<T>(x => { lock (messages) { messages.Add(x); } });
+            var messages = new ConcurrentQueue<T>();
+            hub.Subscribe<T>(messages.Enqueue);
             return messages;
         }
     }
