@@ -13,11 +13,6 @@ namespace Microsoft.Xaml.Behaviors
         public void Attach(DependencyObject dependencyObject)
         {
             AssociatedObjectBase = dependencyObject;
-            OnAttached();
-        }
-
-        protected virtual void OnAttached()
-        {
         }
 
         protected override Freezable CreateInstanceCore() => (Freezable)System.Activator.CreateInstance(GetType());

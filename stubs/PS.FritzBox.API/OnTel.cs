@@ -60,9 +60,6 @@ namespace PS.FritzBox.API.FritzBox
 
     public class Call
     {
-        [XmlElement("Id")]
-        public string Id { get; set; }
-
         [XmlElement("Type")]
         public int Type { get; set; }
 
@@ -80,9 +77,6 @@ namespace PS.FritzBox.API.FritzBox
 
         [XmlElement("Name")]
         public string Name { get; set; }
-
-        [XmlElement("Numbertype")]
-        public string Numbertype { get; set; }
 
         [XmlElement("Device")]
         public string Device { get; set; }
@@ -106,9 +100,6 @@ namespace PS.FritzBox.API.FritzBox
         [XmlElement("Duration")]
         public string Duration { get; set; }
 
-        [XmlElement("Count")]
-        public string Count { get; set; }
-
         [XmlElement("Path")]
         public string Path { get; set; }
     }
@@ -122,18 +113,12 @@ namespace PS.FritzBox.API.FritzBox
 
     public class PhoneBook
     {
-        [XmlAttribute("name")]
-        public string Name { get; set; }
-
         [XmlElement("contact")]
         public Contact[] Contacts { get; set; }
     }
 
     public class Contact
     {
-        [XmlElement("category")]
-        public string Category { get; set; }
-
         [XmlElement("person")]
         public Person Person { get; set; }
 
@@ -158,15 +143,6 @@ namespace PS.FritzBox.API.FritzBox
 
     public class PhoneNumber
     {
-        [XmlAttribute("type")]
-        public string Type { get; set; }
-
-        [XmlAttribute("prio")]
-        public string Prio { get; set; }
-
-        [XmlAttribute("id")]
-        public string Id { get; set; }
-
         [XmlText]
         public string Value { get; set; }
     }
@@ -177,9 +153,6 @@ namespace PS.FritzBox.API.FritzBox
     [XmlRoot("contact")]
     public class PhonebookEntryData
     {
-        [XmlElement("category")]
-        public string Category { get; set; } = "0";
-
         [XmlElement("person")]
         public Person Person { get; set; }
 
@@ -193,7 +166,7 @@ namespace PS.FritzBox.API.FritzBox
         public PhonebookEntryData(string number, string name)
         {
             Person = new Person { RealName = name };
-            Telephony = new Telephony { Number = new PhoneNumber { Type = "home", Prio = "1", Id = "0", Value = number } };
+            Telephony = new Telephony { Number = new PhoneNumber { Value = number } };
         }
     }
 }

@@ -102,7 +102,6 @@ namespace RouterStandIn
 
     public class PhoneCall
     {
-        public int Id { get; set; }
         public int MinutesAgo { get; set; }
         public int Type { get; set; }
         public string Caller { get; set; }
@@ -110,7 +109,6 @@ namespace RouterStandIn
         public string CallerNumber { get; set; }
         public string CalledNumber { get; set; }
         public string Name { get; set; }
-        public string Numbertype { get; set; }
         public string Device { get; set; }
         public string Port { get; set; }
         public string Duration { get; set; }

@@ -275,7 +275,6 @@ namespace RouterStandIn
             return new XElement("root",
                 new XElement("timestamp", DateTimeOffset.Now.ToUnixTimeSeconds()),
                 _router.Data.Calls.OrderBy(call => call.MinutesAgo).Select(call => new XElement("Call",
-                    new XElement("Id", call.Id),
                     new XElement("Type", call.Type),
                     new XElement("Caller", call.Caller),
                     new XElement("Called", call.Called),
@@ -283,23 +282,19 @@ namespace RouterStandIn
                     string.IsNullOrEmpty(call.CalledNumber) ? null : new XElement("CalledNumber", call.CalledNumber),
                     string.IsNullOrEmpty(call.CallerNumber) ? null : new XElement("CallerNumber", call.CallerNumber),
                     new XElement("Name", call.Name),
-                    new XElement("Numbertype", call.Numbertype),
                     new XElement("Device", call.Device),
                     new XElement("Port", call.Port),
                     new XElement("Date", _router.StartedAt.AddMinutes(-call.MinutesAgo).ToString("dd.MM.yy HH:mm", CultureInfo.InvariantCulture)),
                     new XElement("Duration", call.Duration),
-                    new XElement("Count", string.Empty),
                     new XElement("Path", call.Path))));
         }
 
         private XElement CallBarringBook()
         {
-            return new XElement("phonebooks", new XElement("phonebook", new XAttribute("name", "Sperrliste"),
+            return new XElement("phonebooks", new XElement("phonebook",
                 _router.Data.CallBarring.Select(entry => new XElement("contact",
-                    new XElement("category", 0),
                     new XElement("person", new XElement("realName", entry.Name)),
-                    new XElement("telephony", new XElement("number",
-                        new XAttribute("type", "home"), new XAttribute("prio", 1), new XAttribute("id", 0), entry.Number)),
+                    new XElement("telephony", new XElement("number", entry.Number)),
                     new XElement("uniqueid", entry.Id)))));
         }
 
