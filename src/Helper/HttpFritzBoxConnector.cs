@@ -72,7 +72,7 @@ namespace RouterGuard.Helper
 
         private static string RequestSessionId(string user, string password, string ip, string challenge, out string sessionError)
         {
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             var responseContent = new FormUrlEncodedContent(new[]
             {
                 new KeyValuePair<string, string>("response", $"{challenge}-{CreateMD5($"{challenge}-{password}")}"),

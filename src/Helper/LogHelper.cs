@@ -56,7 +56,8 @@ namespace RouterGuard.Helper
         {
             try
             {
-                var eventsArray = System.Text.Json.JsonDocument.Parse(data).RootElement.SelectToken(path);
+                using var document = System.Text.Json.JsonDocument.Parse(data);
+                var eventsArray = document.RootElement.SelectToken(path);
                 if (eventsArray != null && eventsArray.Value.ValueKind != System.Text.Json.JsonValueKind.Undefined)
                 {
                     log?.Error($"Found invalid data in path {path}: {eventsArray}");

@@ -50,9 +50,9 @@ namespace RouterGuard.Helper
                 {
                     foreach (NetworkInterface ni in NetworkInterface.GetAllNetworkInterfaces())
                     {
-                        // GetIPv4Properties can throw for interfaces without IPv4; that throw ends
-                        // the search through the catch.
-                        if (ni.GetIPProperties().GetIPv4Properties().Index == bestInterface)
+                        // Interfaces without IPv4 are skipped, since GetIPv4Properties can throw for
+                        // them.
+                        if (ni.Supports(NetworkInterfaceComponent.IPv4) && ni.GetIPProperties().GetIPv4Properties()?.Index == bestInterface)
                         {
                             return ni;
                         }

@@ -178,7 +178,7 @@ namespace RouterGuard.Services
 
             if (streamResourceInfo != null)
             {
-                var iconStream = streamResourceInfo.Stream;
+                using var iconStream = streamResourceInfo.Stream;
                 // Sized to the system small-icon size so the multi-size .ico renders crisp in the
                 // tray.
                 _iconHandles!.Add(key, new Icon(iconStream, System.Windows.Forms.SystemInformation.SmallIconSize));

@@ -1017,7 +1017,10 @@ namespace RouterGuard.Services
 
         private bool IsLastQueuedCall(DataCallType callType)
         {
-            return _dataCallTypeQueue.Count(dct => dct == callType) == 1;
+            lock (_dataCallTypeQueueLock)
+            {
+                return _dataCallTypeQueue.Count(dct => dct == callType) == 1;
+            }
         }
 
         private void CallWLANConfigurationClient(BaseDataCall call)
@@ -1064,7 +1067,8 @@ namespace RouterGuard.Services
                     RefreshWifiConfigurationRawDataByDataCallType(call.Type, request.Result);
                 }
 
-                if (request.IsCanceled == false)
+                // A faulted query was handled above; the wifi models are still refreshed below.
+                if (request.IsCanceled == false && request.IsFaulted == false)
                 {
                     try
                     {
@@ -1343,11 +1347,15 @@ namespace RouterGuard.Services
 
         private void RefreshWifiDevices(WSetResponse wSetResponse)
         {
-            _knownWifiDevices.Clear();
-
-            foreach (var knownWlanDevice in wSetResponse.Data.WlanSettings.KnownWlanDevices)
+            // Network devices are built from this list under the same lock.
+            lock (_knownNetDevicesLock)
             {
-                _knownWifiDevices.Add(knownWlanDevice);
+                _knownWifiDevices.Clear();
+
+                foreach (var knownWlanDevice in wSetResponse.Data.WlanSettings.KnownWlanDevices)
+                {
+                    _knownWifiDevices.Add(knownWlanDevice);
+                }
             }
         }
 

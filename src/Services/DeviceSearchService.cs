@@ -9,6 +9,7 @@ using System.Net;
 using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Text;
+using System.Threading;
 using System.Threading.Tasks;
 using PS.FritzBox.API;
 using RouterGuard.Model;
@@ -23,8 +24,8 @@ namespace RouterGuard.Services
     private readonly IMessageHub _messageHub;
 
     /// <summary>
-    /// _networksToSearch is set from the address count; each receive loop increments
-    /// _networksSearchFinished until they match.
+    /// _networksToSearch is set from the address count of a scan; each network's search
+    /// increments _networksSearchFinished when it ends, until they match.
     /// </summary>
     private int _networksToSearch;
     private int _networksSearchFinished;
@@ -126,6 +127,7 @@ namespace RouterGuard.Services
       _messageHub.Publish(new DeviceSearchStarted());
 
       var ownIpAdresses = GetUnicastResponseAddresses();
+      _networksToSearch = ownIpAdresses.Count;
       // With no usable address no receive loop would run, so the search has to be finished here or
       // _searchOngoing would stay true.
       if (ownIpAdresses.Count == 0)
@@ -196,6 +198,22 @@ namespace RouterGuard.Services
           {
             _log?.Error($"Error while searching for devices for IP address '{ipAddress}'", e);
           }
+        }).ContinueWith(task =>
+        {
+          // A socket set-up that failed before the try ends the task here.
+          if (task.IsFaulted)
+          {
+            _log?.Error($"Error while searching for devices for IP address '{ipAddress}'", task.Exception);
+          }
+
+          // The last network to finish, or to fail, clears _searchOngoing and announces the end of
+          // the whole search.
+          if (Interlocked.Increment(ref _networksSearchFinished) == _networksToSearch)
+          {
+            _searchOngoing = false;
+            _log?.Debug("Device search finished");
+            _messageHub.Publish(new DeviceSearchFinished());
+          }
         });
       }
     }
@@ -217,8 +235,6 @@ namespace RouterGuard.Services
         }
       }
       _messageHub.Publish(new OwnIPAdressesChanged(ownIpAddresses));
-      // Also runs on UpdateOwnIpAddresses, which overwrites this count even outside a scan.
-      _networksToSearch = ownIpAddresses.Count;
 
       return ownIpAddresses;
     }
@@ -290,20 +306,20 @@ namespace RouterGuard.Services
               _log?.Debug($"Device found {device}");
 
               // Parse device infos in Task
-              try
-              {
-                // Using a Task as Web.DownloadString() seems to loose the current operation context on .NET Core version
-                Task.Run(async () => { return await tr64DataReader.ReadDeviceInfoAsync(device); })
-                  .ContinueWith(task =>
+              // Using a Task as Web.DownloadString() seems to loose the current operation context on .NET Core version
+              Task.Run(async () => { return await tr64DataReader.ReadDeviceInfoAsync(device); })
+                .ContinueWith(task =>
+                {
+                  try
                   {
                     task.Result.Item1.ParseTR64Desc(task.Result.Item2);
                     _log?.Debug($"Device infos parsed for device '{device.Location.Host}'");
-                  });
-              }
-              catch (Exception e)
-              {
-                _log?.Debug($"Error while parsing device info for device '{device.Location.Host}'", e);
-              }
+                  }
+                  catch (Exception e)
+                  {
+                    _log?.Debug($"Error while parsing device info for device '{device.Location.Host}'", e);
+                  }
+                });
 
               resultList.Add(device);
               _messageHub.Publish(new DeviceFound(device, ((IPEndPoint)client.Client.LocalEndPoint).Address));
@@ -315,16 +331,6 @@ namespace RouterGuard.Services
       resultList.ForEach(fb => _messageHub.Publish(new LogTelemetry("device", "detected", fb.ModelDescription, 0, false)));
 
       _log?.Debug($"Device search finished for network of local IP address '{client.Client.LocalEndPoint}' (Found devices: {resultList.Count})");
-
-      // The last network to finish clears _searchOngoing and announces the end of the whole
-      // search.
-      _networksSearchFinished++;
-      if (_networksToSearch == _networksSearchFinished)
-      {
-        _searchOngoing = false;
-        _log?.Debug("Device search finished");
-        _messageHub.Publish(new DeviceSearchFinished());
-      }
     }
   }
 }

@@ -152,9 +152,9 @@ public class StorageService : IStartable
     {
         if (skipCache)
         {
-            // Throws when no router is connected, because the read then gives null.
+            // The read gives null when no router is connected.
             var devices = ReadIgnoredDevicesFromFile();
-            return devices.Contains(device);
+            return devices != null && devices.Contains(device);
         }
         return _ignoredDevicesCache.Contains(device);
     }
@@ -164,7 +164,7 @@ public class StorageService : IStartable
         if (skipCache)
         {
             var devices = ReadIgnoredDevicesFromFile();
-            return devices.Any(x => x.Mac.Equals(macAddress));
+            return devices != null && devices.Any(x => x.Mac.Equals(macAddress));
         }
         return _ignoredDevicesCache.Any(x => x.Mac.Equals(macAddress));
     }
@@ -197,9 +197,11 @@ public class StorageService : IStartable
         {
             if (ignore)
             {
-                // List.Add does not check for duplicates, so ignoring the same setting again
-                // stores its name twice in the file. Remove takes out only one copy.
-                settings.Add(settingString);
+                // Stored once only, since Remove takes out only one copy.
+                if (!settings.Contains(settingString))
+                {
+                    settings.Add(settingString);
+                }
             }
             else
             {
@@ -234,7 +236,10 @@ public class StorageService : IStartable
         {
             if (ignore)
             {
-                notifications.Add(notificationString);
+                if (!notifications.Contains(notificationString))
+                {
+                    notifications.Add(notificationString);
+                }
             }
             else
             {
@@ -268,9 +273,12 @@ public class StorageService : IStartable
         {
             if (ignore)
             {
-                // Duplicates work the same way as for settings. Removing depends on NetworkDevice
-                // equality.
-                devices.Add(device);
+                // Duplicates are kept out the same way as for settings. Both depend on
+                // NetworkDevice equality.
+                if (!devices.Contains(device))
+                {
+                    devices.Add(device);
+                }
             }
             else
             {
@@ -517,11 +525,16 @@ public class StorageService : IStartable
     }
 
     /// <summary>
-    /// The caches are not cleared here. Connecting again without a Disconnect adds the same entries
-    /// twice to the setting, notification, device and history caches.
+    /// The caches are cleared first, so they hold only the entries of the router just connected.
     /// </summary>
     private void InitStorage()
     {
+        _ignoredSettingCache.Clear();
+        _ignoredNotificationCache.Clear();
+        _ignoredDevicesCache.Clear();
+        _notificationModelsCache.Clear();
+        _iPHistoriesCache.Clear();
+
         var settings = ReadIgnoredSettingsFromFile();
         foreach (var setting in settings)
         {
@@ -772,7 +785,7 @@ public class StorageService : IStartable
             ipHistory.EndUsage(DateTime.Now);
         }
         WriteIPHistoriesToFile(ipHistories);
-        // The cache is added to, not cleared, before this. InitStorage relies on it being empty.
+        // The cache is added to, not cleared, here. InitStorage has emptied it before.
         _iPHistoriesCache.AddRange(ipHistories);
     }
 

@@ -4,8 +4,11 @@ using RouterGuard.Model.Enums;
 using RouterGuard.Model.FirmwareStrategy_7_10;
 using RouterGuard.Model.FirmwareStrategy_7_50;
 using RouterGuard.Model.FirmwareStrategy_8_00;
+using RouterGuard.Model.HTTP;
 using System;
 using System.Linq;
+using System.Text.Json;
+using System.Text.Json.Serialization;
 using Xunit;
 
 namespace RouterGuard.Tests
@@ -76,6 +79,19 @@ namespace RouterGuard.Tests
 
             Assert.Null(wlan);
             Assert.Equal(LogType.WifiGuestNewDeviceRegistered, Assert.Single(entries).LogType);
+        }
+
+        private class FourList
+        {
+            [JsonConverter(typeof(SingleObjectOrArrayJsonConverter<Four[]>))]
+            public Four[] Four { get; set; }
+        }
+
+        [Fact]
+        public void ShowKeyIsReadFromAnObjectOrAnArray()
+        {
+            Assert.True(JsonSerializer.Deserialize<Show>("{\"4\":{\"has_wpa3_support\":true}}").Four.HasWPA3Support);
+            Assert.True(JsonSerializer.Deserialize<FourList>("{\"Four\":[{\"has_wpa3_support\":true}]}").Four.Single().HasWPA3Support);
         }
 
         [Fact]

@@ -64,12 +64,13 @@ namespace RouterGuard.Tests
         public TestCredentialStore Credentials { get; } = new();
         public FritzBox Device { get; private set; }
 
-        public RouterHarness(string firmware)
+        /// <param name="routerLog">Called by the router after each answer is made and before it is sent.</param>
+        public RouterHarness(string firmware, Action<string> routerLog = null)
         {
             // The stand-in router shares this process's thread pool with the program's blocking calls.
             ThreadPool.SetMinThreads(32, 32);
             Address = IPAddress.Parse("127.0.1." + Interlocked.Increment(ref _lastAddress));
-            Router.Start(new RouterOptions { Address = Address, Firmware = firmware });
+            Router.Start(new RouterOptions { Address = Address, Firmware = firmware, Log = routerLog });
             AppSettings = new AppSettings(Path.Combine(Path.GetTempPath(), $"RouterGuard.Tests.{Address}.json"))
             {
                 ScamNumberEndpoint = $"http://{Address}/rog-sn"

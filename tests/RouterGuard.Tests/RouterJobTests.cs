@@ -151,6 +151,23 @@ namespace RouterGuard.Tests
         }
 
         [Fact]
+        public void WifiOfAnOlderRouterWhoseThirdNetworkQueryFaultsLast()
+        {
+            // The fault of the third query is held back, so it is the last wifi answer.
+            using var harness = new RouterHarness("7.29", line =>
+            {
+                if (line.Contains("wlanconfig3") && line.EndsWith("500"))
+                {
+                    System.Threading.Thread.Sleep(1500);
+                }
+            });
+            harness.Router.Data.Wifi.RemoveAll(x => x.Band == "5");
+            harness.LogInAndPoll();
+
+            Assert.Equal(new[] { DeviceConnectionType.Wifi24, DeviceConnectionType.GuestWifi }, harness.Data.WifiModels.Select(x => x.DeviceConnectionType));
+        }
+
+        [Fact]
         public async Task NetworkDevicesAndRenamingOne()
         {
             using var harness = new RouterHarness("7.57");

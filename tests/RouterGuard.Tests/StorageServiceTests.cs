@@ -38,6 +38,7 @@ namespace RouterGuard.Tests
 
             otherHub.Publish(new Connect("uuid:" + Guid.NewGuid(), new List<IPAddress>()));
             Assert.False(reopened.GetIgnoredSetting(SettingType.FirewallStealthMode, skipCache: true));
+            Assert.False(reopened.GetIgnoredSetting(SettingType.FirewallStealthMode));
         }
 
         [Fact]

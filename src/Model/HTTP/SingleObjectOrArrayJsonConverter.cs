@@ -25,8 +25,8 @@ namespace RouterGuard.Model.HTTP
                     // this also works for arrays as Type.GetElementType() is used in the lookup
                     var itemType = typeof(T).GetElementType() ?? typeof(T).GetGenericArguments()[0];
 
-                    // Create the List<itemType> to fill
-                    var resultType = typeof(List<>).MakeGenericType(new[] { itemType });
+                    // Create the List<itemType> to fill; an array type is read as it is
+                    var resultType = typeof(T).IsArray ? typeof(T) : typeof(List<>).MakeGenericType(new[] { itemType });
 
                     // populate the created list
                     return (T)JsonSerializer.Deserialize(ref reader, resultType, options);
