@@ -74,6 +74,7 @@ namespace RouterGuard.Tests
     using PS.FritzBox.API;
     using RouterGuard.Model.Storage;
     using RouterGuard.Services;
+    using RouterGuard.ViewModel.ViewModels;
     using System;
     using System.Collections.Generic;
     using System.Net;
@@ -189,9 +190,14 @@ namespace RouterGuard.Tests
         public void CallListAndClearingIt()
         {
             using var harness = new RouterHarness("7.57");
+            harness.Router.Data.Calls.Add(new RouterStandIn.PhoneCall { Type = 1, Caller = "030555", Called = "98765", Port = "5", Duration = "0:01", Path = "" });
             harness.LogInAndPoll();
             Assert.Equal(harness.Router.Data.Calls.Count, harness.Data.Calls.Count);
             Assert.Contains(harness.Data.Calls, x => x.Port == 40 && !string.IsNullOrEmpty(x.Path));
+
+            // A fax entry without a recording offers no download.
+            var fax = harness.Data.Calls.Single(x => x.Port == 5);
+            Assert.False(new CallViewModel(TestSupport.Log, harness.Hub, new AbLanguage.Language("none"), harness.Active, fax).DownloadCommand.CanExecute(null));
 
             harness.Hub.Publish(new ClearCallList());
             RouterHarness.WaitUntil(() => harness.Data.Calls.Count == 0);

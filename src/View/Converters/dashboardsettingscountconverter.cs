@@ -93,13 +93,13 @@ namespace RouterGuard.View.Converters {
             if (count == 1) {
                 // Count 1 uses the singular texts; every other count above 0, including negative
                 // values, takes the plural branch.
-                AddTranslation(textBlock, keys[DashboardSettingsCountKey.OneNotOptimized1], keys[DashboardSettingsCountKey.RunSettingsStyle]);
+                AddTranslation(textBlock, keys[DashboardSettingsCountKey.OneNotOptimized1], keys[DashboardSettingsCountKey.RunNotOptimizedStyle]);
                 // No key is passed, so only the number run is added between the two text parts.
-                AddCountTranslation(textBlock, count, overallCount, keys[DashboardSettingsCountKey.RunSettingsStyle]);
+                AddCountTranslation(textBlock, count, overallCount, keys[DashboardSettingsCountKey.RunNotOptimizedStyle]);
                 AddTranslation(textBlock, keys[DashboardSettingsCountKey.OneNotOptimized2], keys[DashboardSettingsCountKey.RunSettingsStyle]);
             } else {
-                AddTranslation(textBlock, keys[DashboardSettingsCountKey.MultipleNotOptimized1], keys[DashboardSettingsCountKey.RunSettingsStyle]);
-                AddCountTranslation(textBlock, count, overallCount, keys[DashboardSettingsCountKey.RunSettingsStyle]);
+                AddTranslation(textBlock, keys[DashboardSettingsCountKey.MultipleNotOptimized1], keys[DashboardSettingsCountKey.RunNotOptimizedStyle]);
+                AddCountTranslation(textBlock, count, overallCount, keys[DashboardSettingsCountKey.RunNotOptimizedStyle]);
                 AddTranslation(textBlock, keys[DashboardSettingsCountKey.MultipleNotOptimized2], keys[DashboardSettingsCountKey.RunSettingsStyle]);
             }
             return textBlock;

@@ -201,10 +201,8 @@ namespace RouterGuard.View.Extensions {
 		/// Sets the ShowBadge
 		/// </summary>
 		/// <param name="obj">Dependency Object calling this method</param>
-		/// <param name="value">ShowBadge as Style</param>
-		public static void SetShowBadge(DependencyObject obj, Style value) {
-			// The parameter is typed Style while the property is registered as bool, so the value
-			// passed must still be a bool at run time.
+		/// <param name="value">ShowBadge as bool</param>
+		public static void SetShowBadge(DependencyObject obj, bool value) {
 			obj.SetValue(ShowBadgeProperty, value);
 		}
 	}

@@ -75,7 +75,7 @@ namespace RouterGuard.ViewModel.ViewModels
         /// </summary>
         private void LanguageChanged(AbLanguage.Model.LanguageMeta newLanguage)
         {
-            InvokePropertyChanged(nameof(Type));
+            InvokePropertyChanged(nameof(TypeString));
         }
 
         private void Initialize()

@@ -120,9 +120,11 @@ namespace RouterGuard.ViewModel.ViewModels {
 		/// The list is emptied and loading is shown again. The filter presets are kept as they are.
 		/// </summary>
 		private void Disconnect(Disconnect obj) {
-			ViewModelSource.Clear();
-			ViewModels.Refresh();
-			IsReading = true;
+			_dispatcher.Invoke(() => {
+				ViewModelSource.Clear();
+				ViewModels.Refresh();
+				IsReading = true;
+			});
 		}
 
 		private void InitPresetFilterViewModels() {
@@ -187,14 +189,14 @@ namespace RouterGuard.ViewModel.ViewModels {
 		/// <summary>
 		/// Invoke is used because messages may arrive off the UI thread, while the collections are
 		/// bound to the UI. The order matters: the rows are rebuilt, then the filters, then the
-		/// view is filtered again, and only after that is the pending flag cleared.
+		/// view is filtered again, and only after that is the pending flag cleared. The rows are
+		/// rebuilt on a background task, which clears IsReading once they are in place.
 		/// </summary>
 		private void Refresh() {
 			_dispatcher.Invoke(() => {
 				RefreshViewModels();
 				RefreshPresetFilterTypeViewModels();
 				PresetFilterTypeChanged();
-				IsReading = false;
 				_viewNeedsRefreshing = false;
 			});
 		}

@@ -94,9 +94,8 @@ namespace RouterGuard.ViewModel.ViewModels
                 return DateTime.MinValue;
             }
 
-            // A null provider means the current culture, but this fixed pattern has no
-            // culture-dependent parts.
-            if (DateTime.TryParseExact(date, "dd.MM.yy HH:mm", null, DateTimeStyles.None, out var result))
+            // The invariant culture keeps the time separator and the calendar of this fixed pattern.
+            if (DateTime.TryParseExact(date, "dd.MM.yy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out var result))
             {
                 return result;
             }
@@ -106,7 +105,7 @@ namespace RouterGuard.ViewModel.ViewModels
 
         private void LanguageChanged(AbLanguage.Model.LanguageMeta newLanguage)
         {
-            InvokePropertyChanged(nameof(CallType));
+            InvokePropertyChanged(nameof(CallTypeString));
         }
 
         private void Initialize()
@@ -193,8 +192,8 @@ namespace RouterGuard.ViewModel.ViewModels
 
         private bool CanDownload(object obj)
         {
-            // Downloading is offered only for port 5 entries.
-            return _call.Port == 5;
+            // Downloading is offered only for port 5 entries that have a recording path.
+            return _call.Port == 5 && !string.IsNullOrEmpty(_call.Path);
         }
 
         private void Download(object obj)
@@ -218,13 +217,19 @@ namespace RouterGuard.ViewModel.ViewModels
             _player = new MediaPlayer();
             _player.MediaOpened += MediaOpened;
             _player.MediaEnded += MediaEnded;
+            _player.MediaFailed += MediaEnded;
             // Open is asynchronous, and Play runs only after MediaOpened. Calling Play here could
             // start before the media is loaded.
             _player.Open(new Uri(CreateLink()));
         }
 
+        /// <summary>
+        /// Also handles a recording that fails to open or play. The player is closed, since each
+        /// play creates a new one.
+        /// </summary>
         private void MediaEnded(object sender, EventArgs e)
         {
+            _player.Close();
             PlayerActive = false;
             InvokePropertyChanged(nameof(PlayCommand));
         }

@@ -189,9 +189,8 @@ namespace RouterGuard.ViewModel.ViewModels
                 RefreshLogEntryViewModels();
                 RefreshPresetFilterTypeViewModels();
                 PresetFilterTypeChanged();
-                // Rebuilding the entries finishes later on a background task, so the reading flag
-                // is also cleared again once that work completes.
-                IsReadingLogs = false;
+                // Rebuilding the entries finishes later on a background task, which clears the
+                // reading flag once that work completes.
                 _viewNeedsRefreshing = false;
             });
         }
@@ -249,9 +248,13 @@ namespace RouterGuard.ViewModel.ViewModels
 
         private void Disconnect(Disconnect obj)
         {
-            LogEntryViewModelsSource.Clear();
-            LogEntryViewModels.Refresh();
-            IsReadingLogs = true;
+            // The message may come in off the UI thread, like the refresh.
+            _dispatcher.Invoke(() =>
+            {
+                LogEntryViewModelsSource.Clear();
+                LogEntryViewModels.Refresh();
+                IsReadingLogs = true;
+            });
         }
 
         private void LogRefreshed(LogRefreshed obj)
