@@ -14,7 +14,7 @@ namespace RouterGuard.Model
         /// <summary>
         /// In the same unit the polling code uses; defaults to 5.
         /// </summary>
-        public double PollingInterval { get; set; } = 5.0D;
+        public double PollingInterval { get; set; } = Constants.DefaultPollingInterval;
 
         public bool StartWithWindows { get; set; } = true;
 
@@ -36,7 +36,7 @@ namespace RouterGuard.Model
 
         public DateTime LastTrialScreenShownDate { get; internal set; }
 
-        public int TryToConnectDurationMin { get; set; } = 1;
+        public int TryToConnectDurationMin { get; set; } = Constants.DefaultTryToConnectDurationMin;
 
         public bool ScamNumberServiceActive { get; set; }
 

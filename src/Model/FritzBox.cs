@@ -86,7 +86,7 @@ namespace RouterGuard.Model
                 };
 
                 // Timeout of 10000 ms.
-                var deviceInfoClient = new DeviceInfoClient(uriBuilder.Uri.ToString(), 10000);
+                var deviceInfoClient = new DeviceInfoClient(uriBuilder.Uri.ToString(), Constants.DefaultTimeout);
                 var securityPort = await deviceInfoClient.GetSecurityPortAsync();
 
                 uriBuilder.Port = securityPort;
@@ -144,7 +144,7 @@ namespace RouterGuard.Model
                     Port = fritzBox.Location.Port
                 };
 
-                var deviceInfoClient = new DeviceInfoClient(uriBuilder.Uri.ToString(), 10000);
+                var deviceInfoClient = new DeviceInfoClient(uriBuilder.Uri.ToString(), Constants.DefaultTimeout);
                 var securityPortResult = deviceInfoClient.GetSecurityPortAsync();
                 var securityPort = securityPortResult.Result;
 
@@ -178,7 +178,7 @@ namespace RouterGuard.Model
             {
                 var value = double.Parse(FirmwareVersion!, CultureInfo.InvariantCulture);
 
-                return value >= 7.29;
+                return value >= Constants.MinimumFirmwareVersion;
             }
             catch (Exception? ex)
             {

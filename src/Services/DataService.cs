@@ -141,12 +141,12 @@ namespace RouterGuard.Services
                 {
                     case DeviceConnectionType.Wifi24:
                         var client24 = new WLANConfigurationClient(_activeFritzBoxService.Location.ToString(),
-                            10000, username, password);
+                            Constants.DefaultTimeout, username, password);
                         await client24.SetSecurityKeysAsync(config);
                         return await CheckIfPassphraseHasBeenSet(client24, passphrase);
                     case DeviceConnectionType.Wifi5:
                         var client5 = new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(),
-                            10000, username, password);
+                            Constants.DefaultTimeout, username, password);
                         await client5.SetSecurityKeysAsync(config);
                         return await CheckIfPassphraseHasBeenSet(client5, passphrase);
                     case DeviceConnectionType.GuestWifi:
@@ -156,12 +156,12 @@ namespace RouterGuard.Services
                             .CollectionSuccessful)
                         {
                             wifiClient = new WLANConfigurationClient3(_activeFritzBoxService.Location.ToString(),
-                                10000, username, password);
+                                Constants.DefaultTimeout, username, password);
                         }
                         else
                         {
                             wifiClient = new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(),
-                                10000, username, password);
+                                Constants.DefaultTimeout, username, password);
                         }
 
                         await wifiClient.SetSecurityKeysAsync(config);
@@ -187,7 +187,7 @@ namespace RouterGuard.Services
             if (_credentialStorageService.RestoreCredentials(_activeFritzBoxService.UDN, out var username,
                     out var password))
             {
-                var client = new HostsClient(_activeFritzBoxService.Location.ToString(), 10000, username,
+                var client = new HostsClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username,
                     password);
 
                 if (IsFriendlyNameValid(newName))
@@ -211,7 +211,7 @@ namespace RouterGuard.Services
                 switch (deviceConnectionType)
                 {
                     case DeviceConnectionType.Wifi24:
-                        new WLANConfigurationClient(_activeFritzBoxService.Location.ToString(), 10000,
+                        new WLANConfigurationClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout,
                                 username, password)
                             .SetEnableAsync(trigger).ContinueWith(task =>
                             {
@@ -224,7 +224,7 @@ namespace RouterGuard.Services
                             });
                         break;
                     case DeviceConnectionType.Wifi5:
-                        new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(), 10000,
+                        new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout,
                                 username, password)
                             .SetEnableAsync(trigger).ContinueWith(task =>
                             {
@@ -243,12 +243,12 @@ namespace RouterGuard.Services
                             .CollectionSuccessful)
                         {
                             wifiClient = new WLANConfigurationClient3(_activeFritzBoxService.Location.ToString(),
-                                10000, username, password);
+                                Constants.DefaultTimeout, username, password);
                         }
                         else
                         {
                             wifiClient = new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(),
-                                10000, username, password);
+                                Constants.DefaultTimeout, username, password);
                         }
 
                         wifiClient.SetEnableAsync(trigger)
@@ -370,7 +370,7 @@ namespace RouterGuard.Services
                 if (_credentialStorageService.RestoreCredentials(_activeFritzBoxService.UDN, out var username,
                         out var password))
                 {
-                    var client = new HostsClient(_activeFritzBoxService.Location.ToString(), 10000, username,
+                    var client = new HostsClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username,
                         password);
                     return await client.GetInfoAsync();
                 }
@@ -779,7 +779,7 @@ namespace RouterGuard.Services
 
             try
             {
-                var result = new OnTelClient(_activeFritzBoxService.Location.ToString(), 10000, username, password)
+                var result = new OnTelClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username, password)
                     .GetCallBarringListAsync().Result;
 
                 if (result?.NewPhonebookURL == null)
@@ -851,7 +851,7 @@ namespace RouterGuard.Services
 
             try
             {
-                var result = new OnTelClient(_activeFritzBoxService.Location.ToString(), 10000, username, password)
+                var result = new OnTelClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username, password)
                     .GetCallListUrlAsync().Result;
 
                 if (result?.NewCallListURL == null)
@@ -966,7 +966,7 @@ namespace RouterGuard.Services
 
             try
             {
-                XUpdateInfo result = new UserInterfaceClient(_activeFritzBoxService.Location.ToString(), 10000,
+                XUpdateInfo result = new UserInterfaceClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout,
                     username, password).GetUpdateInfoAsync().Result;
                 _log?.Debug($"{call.Type} ClientDataCall done");
                 _callStorageService.SaveResponse(call.Type, result);
@@ -1035,15 +1035,15 @@ namespace RouterGuard.Services
                 switch (call.Type)
                 {
                     case DataCallType.WLANConfigurationClient:
-                        request = new WLANConfigurationClient(_activeFritzBoxService.Location.ToString(), 10000,
+                        request = new WLANConfigurationClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout,
                             username, password).GetInfoAsync();
                         break;
                     case DataCallType.WLANConfigurationClient2:
-                        request = new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(), 10000,
+                        request = new WLANConfigurationClient2(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout,
                             username, password).GetInfoAsync();
                         break;
                     case DataCallType.WLANConfigurationClient3:
-                        request = new WLANConfigurationClient3(_activeFritzBoxService.Location.ToString(), 10000,
+                        request = new WLANConfigurationClient3(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout,
                             username, password).GetInfoAsync();
                         break;
                 }
@@ -1490,7 +1490,7 @@ namespace RouterGuard.Services
             {
                 try
                 {
-                    var client = new OnTelClient(_activeFritzBoxService.Location.ToString(), 10000, username,
+                    var client = new OnTelClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username,
                         password);
 
                     foreach (var entry in blockNumbers.Entries)
@@ -1525,7 +1525,7 @@ namespace RouterGuard.Services
             {
                 try
                 {
-                    var client = new OnTelClient(_activeFritzBoxService.Location.ToString(), 10000, username,
+                    var client = new OnTelClient(_activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username,
                         password);
 
                     foreach (var id in unblockNumbers.IDs)

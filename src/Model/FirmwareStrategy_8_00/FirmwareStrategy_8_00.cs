@@ -45,7 +45,7 @@ namespace RouterGuard.Model.FirmwareStrategy_8_00
             _credentialStorageService.RestoreCredentials(activeFritzBoxService.UDN, out var username, out var password);
             try
             {
-                DeviceInfoClient client = new DeviceInfoClient(activeFritzBoxService.Location.ToString(), 10 * 1000, username, password);
+                DeviceInfoClient client = new DeviceInfoClient(activeFritzBoxService.Location.ToString(), Constants.DefaultTimeout, username, password);
                 var logPath = client.GetDeviceLogPathAsync().Result;
 
                 if (logPath?.NewDeviceLogPath == null)
