@@ -23,24 +23,20 @@ namespace RouterGuard.Helper
 
             // An empty queue or duplicate entries of the group both give false, because the count
             // must equal exactly one.
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshLogCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshLogCall(dc)) == 1;
         }
 
         /// <summary>
         /// Same rule as the log check, applied to MyFritz calls only.
         /// </summary>
-        public static bool IsLastRefreshMyFritzCallCall(DataCallType callType, List<DataCallType> dataCallQueue)
+        public static bool IsLastRefreshMyFritzCall(DataCallType callType, List<DataCallType> dataCallQueue)
         {
             if (!IsRefreshMyFritzCall(callType))
             {
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshMyFritzCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshMyFritzCall(dc)) == 1;
         }
 
         public static bool IsLastRefreshSecurityCheckCall(DataCallType callType, List<DataCallType> dataCallQueue)
@@ -50,9 +46,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshSecurityCheckCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshSecurityCheckCall(dc)) == 1;
         }
 
         /// <summary>
@@ -65,9 +59,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshUserInterfaceClientCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshUserInterfaceClientCall(dc)) == 1;
         }
 
         /// <summary>
@@ -81,9 +73,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshNetworkCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshNetworkCall(dc)) == 1;
         }
 
         /// <summary>
@@ -97,9 +87,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshWifiCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshWifiCall(dc)) == 1;
         }
 
         public static bool IsLastRefreshUpdateInfoCall(DataCallType callType, List<DataCallType> dataCallQueue)
@@ -109,9 +97,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshUpdateInfoCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshUpdateInfoCall(dc)) == 1;
         }
 
         /// <summary>
@@ -124,9 +110,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshCallListCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshCallListCall(dc)) == 1;
         }
 
         public static bool IsLastCallBarringListCall(DataCallType callType, List<DataCallType> dataCallQueue)
@@ -136,9 +120,7 @@ namespace RouterGuard.Helper
                 return false;
             }
 
-            var lastRefreshLogCall = dataCallQueue.Count(dc => IsRefreshCallBarringListCall(dc)) == 1;
-
-            return lastRefreshLogCall;
+            return dataCallQueue.Count(dc => IsRefreshCallBarringListCall(dc)) == 1;
         }
 
 

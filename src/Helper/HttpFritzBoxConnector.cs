@@ -15,9 +15,9 @@ namespace RouterGuard.Helper
 {
     public static class HttpFritzBoxConnector
     {
-        public static string GetCall(IAbLog log, string sessionId, IPAddress ip, HttpDataCall httpFritzBoxCall)
+        public static string GetCall(IAbLog log, string sessionId, IPAddress ip, HttpDataCall httpDataCall)
         {
-            var requestContent = GetRequestContent(sessionId, httpFritzBoxCall.PageValue);
+            var requestContent = GetRequestContent(sessionId, httpDataCall.PageValue);
             return ExecuteCall(log, requestContent, ip);
         }
 
@@ -162,7 +162,7 @@ namespace RouterGuard.Helper
         /// </summary>
         private static FormUrlEncodedContent GetRequestContent(string sessionId, string pageValue)
         {
-            var requestContent = new FormUrlEncodedContent(new[]
+            return new FormUrlEncodedContent(new[]
             {
                 new KeyValuePair<string, string>("sid", sessionId),
                 new KeyValuePair<string, string>("lang", "de"),
@@ -171,7 +171,6 @@ namespace RouterGuard.Helper
                 new KeyValuePair<string, string>("filter", "0"),
                 new KeyValuePair<string, string>("no_sidrenew", ""),
             });
-            return requestContent;
         }
 
         /// <summary>

@@ -14,34 +14,34 @@ namespace RouterGuard.Helper
         public static readonly DependencyProperty SelectedItemProperty =
             DependencyProperty.Register("SelectedItem", typeof(object),
                 typeof(ItemsControlScrollToSelectedBehavior),
-                new FrameworkPropertyMetadata(null, OnSelectedItemsChanged));
+                new FrameworkPropertyMetadata(null, OnSelectedItemChanged));
 
         public object SelectedItem
         {
-            get { return (object)GetValue(SelectedItemProperty); }
+            get { return GetValue(SelectedItemProperty); }
             set { SetValue(SelectedItemProperty, value); }
         }
 
-        static void OnSelectedItemsChanged(
+        static void OnSelectedItemChanged(
             DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             var behavior = (ItemsControlScrollToSelectedBehavior)d;
 
-            var oldItems = e.OldValue;
-            var addedItems = behavior.SelectedItem;
+            var oldItem = e.OldValue;
+            var newItem = behavior.SelectedItem;
 
             // A null selection is ignored, so clearing the selection leaves the scroll position
             // where it is.
-            if (addedItems != null)
-                behavior.OnSelectedItemsChanged(oldItems, addedItems);
+            if (newItem != null)
+                behavior.OnSelectedItemChanged(oldItem, newItem);
         }
 
         /// <summary>
         /// Any failure, for example before the template has created its visual children, is
         /// swallowed and the call does nothing.
         /// </summary>
-        protected virtual void OnSelectedItemsChanged(
-            object oldSelectedItems, object newSelectedItems)
+        protected virtual void OnSelectedItemChanged(
+            object oldSelectedItem, object newSelectedItem)
         {
             try
             {
@@ -50,7 +50,7 @@ namespace RouterGuard.Helper
                 var scrollViewer = VisualTreeHelper.GetChild(this.AssociatedObject, 0) as ScrollViewer;
                 scrollViewer?.InvalidateScrollInfo();
 
-                var newSelectedIndex = this.AssociatedObject.Items.IndexOf(newSelectedItems);
+                var newSelectedIndex = this.AssociatedObject.Items.IndexOf(newSelectedItem);
                 if (newSelectedIndex != -1)
                 {
                     if (newSelectedIndex == this.AssociatedObject.Items.Count - 1)

@@ -11,7 +11,7 @@ namespace RouterGuard.Helper
         /// Returns null for blank input or a path that is not found; malformed JSON throws from
         /// Parse, and a type mismatch throws from Deserialize.
         /// </summary>
-        public static T? GetValuefromJson<T>(string json, string settingPath) where T : struct
+        public static T? GetValueFromJson<T>(string json, string settingPath) where T : struct
         {
             if (string.IsNullOrWhiteSpace(json) || string.IsNullOrWhiteSpace(settingPath))
             {
@@ -25,16 +25,14 @@ namespace RouterGuard.Helper
                 var value = document.RootElement.SelectToken(settingPath);
                 if (value != null)
                 {
-                    var returnValue = JsonSerializer.Deserialize<T>(value.Value);
-
-                    return returnValue;
+                    return JsonSerializer.Deserialize<T>(value.Value);
                 }
 
                 return null;
             }
         }
 
-        public static string GetStringValuefromJson(string json, string settingPath)
+        public static string GetStringValueFromJson(string json, string settingPath)
         {
             if (string.IsNullOrWhiteSpace(json) || string.IsNullOrWhiteSpace(settingPath))
             {
@@ -46,9 +44,7 @@ namespace RouterGuard.Helper
                 var value = document.RootElement.SelectToken(settingPath);
                 if (value != null)
                 {
-                    var returnValue = JsonSerializer.Deserialize<string>(value.Value);
-
-                    return returnValue;
+                    return JsonSerializer.Deserialize<string>(value.Value);
                 }
 
                 return null;

@@ -57,10 +57,10 @@ namespace RouterGuard.Helper
             try
             {
                 using var document = System.Text.Json.JsonDocument.Parse(data);
-                var eventsArray = document.RootElement.SelectToken(path);
-                if (eventsArray != null && eventsArray.Value.ValueKind != System.Text.Json.JsonValueKind.Undefined)
+                var invalidElement = document.RootElement.SelectToken(path);
+                if (invalidElement != null && invalidElement.Value.ValueKind != System.Text.Json.JsonValueKind.Undefined)
                 {
-                    log?.Error($"Found invalid data in path {path}: {eventsArray}");
+                    log?.Error($"Found invalid data in path {path}: {invalidElement}");
                 }
                 else
                 {

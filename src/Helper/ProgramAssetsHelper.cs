@@ -27,7 +27,7 @@ namespace RouterGuard.Helper
                         string response = await httpClient.GetStringAsync(url);
                         // A missing or unreadable key yields null and is logged as an error. In
                         // that case the setting and the message hub stay untouched.
-                        bool? readValue = JsonHelper.GetValuefromJson<bool>(response, "advertisements.bible");
+                        bool? readValue = JsonHelper.GetValueFromJson<bool>(response, "advertisements.bible");
 
                         if (readValue != null)
                         {

@@ -31,22 +31,22 @@ namespace RouterGuard.Model
         {
             // Returns true only when the path holds a non-blank string; fallbackValue is used only
             // when the content is blank or the read throws.
-            return ReadSetting(settingName, fallbackValue, _log, "bool", content => !string.IsNullOrWhiteSpace(JsonHelper.GetStringValuefromJson(content, settingName)));
+            return ReadSetting(settingName, fallbackValue, _log, "bool", content => !string.IsNullOrWhiteSpace(JsonHelper.GetStringValueFromJson(content, settingName)));
         }
 
         public bool ReadBoolSetting(string settingName, bool fallbackValue)
         {
-            return ReadSetting(settingName, fallbackValue, _log, "bool", content => JsonHelper.GetValuefromJson<bool>(content, settingName) ?? fallbackValue);
+            return ReadSetting(settingName, fallbackValue, _log, "bool", content => JsonHelper.GetValueFromJson<bool>(content, settingName) ?? fallbackValue);
         }
 
         public int ReadIntSetting(string settingName, int fallbackValue)
         {
-            return ReadSetting(settingName, fallbackValue, _log, "int", content => JsonHelper.GetValuefromJson<int>(content, settingName) ?? fallbackValue);
+            return ReadSetting(settingName, fallbackValue, _log, "int", content => JsonHelper.GetValueFromJson<int>(content, settingName) ?? fallbackValue);
         }
 
         public string ReadStringSetting(string settingName, string fallbackValue)
         {
-            return ReadSetting(settingName, fallbackValue, _log, "string", content => JsonHelper.GetStringValuefromJson(content, settingName) ?? fallbackValue);
+            return ReadSetting(settingName, fallbackValue, _log, "string", content => JsonHelper.GetStringValueFromJson(content, settingName) ?? fallbackValue);
         }
 
         private T ReadSetting<T>(string settingName, T fallbackValue, IAbLog log, string valueKind, Func<string, T> reader)

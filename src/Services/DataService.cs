@@ -675,7 +675,7 @@ namespace RouterGuard.Services
                             _messageHub.Publish(new DataRefreshed(DataType.Settings, call.Type));
                         }
 
-                        if (DataCallTypeHelper.IsLastRefreshMyFritzCallCall(call.Type, _dataCallTypeQueue))
+                        if (DataCallTypeHelper.IsLastRefreshMyFritzCall(call.Type, _dataCallTypeQueue))
                         {
                             _messageHub.Publish(new DataRefreshed(DataType.Settings, call.Type));
                         }
