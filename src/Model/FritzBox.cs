@@ -145,8 +145,7 @@ namespace RouterGuard.Model
                 };
 
                 var deviceInfoClient = new DeviceInfoClient(uriBuilder.Uri.ToString(), Constants.DefaultTimeout);
-                var securityPortResult = deviceInfoClient.GetSecurityPortAsync();
-                var securityPort = securityPortResult.Result;
+                var securityPort = deviceInfoClient.GetSecurityPortAsync().Result;
 
                 uriBuilder.Port = securityPort;
                 uriBuilder.Scheme = Uri.UriSchemeHttps;

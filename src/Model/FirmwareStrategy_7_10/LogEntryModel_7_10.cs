@@ -18,7 +18,7 @@ namespace RouterGuard.Model.FirmwareStrategy_7_10
 		public string Link { get; }
 		public string Content { get; }
 		public LogType LogType { get; }
-		public string Something { get; }
+		public string Group { get; }
 
 		public LogEntryModel_7_10(IList<string> array)
 		{
@@ -33,7 +33,7 @@ namespace RouterGuard.Model.FirmwareStrategy_7_10
 			DateTime = DateTime.Add(TimeSpan.Parse(array[1]));
 			Content = array[2];
 			LogType = LogTypeHelper.GetLogTypeFromRawEventID(array[3]);
-			Something = array[4];
+			Group = array[4];
 			Link = array[5];
 			// Address fields are extracted from the message text, not from a separate field.
 			IPAddress = LogHelper.GetIPAddress(Content);

@@ -61,14 +61,14 @@ namespace RouterGuard.Model.FirmwareStrategy_8_00
                     clienthandler.ServerCertificateCustomValidationCallback = HttpClientHandler.DangerousAcceptAnyServerCertificateValidator;
 
                     using var httpClient = new HttpClient(clienthandler);
-                    var uristring = new UriBuilder
+                    var uriBuilder = new UriBuilder
                     {
                         Scheme = activeFritzBoxService.Location.Scheme,
                         Host = activeFritzBoxService.Location.Host,
                         Port = activeFritzBoxService.Location.Port
                     };
 
-                    var resultMessage = httpClient.GetAsync(uristring + logPath.NewDeviceLogPath).Result;
+                    var resultMessage = httpClient.GetAsync(uriBuilder + logPath.NewDeviceLogPath).Result;
 
                     if (resultMessage.IsSuccessStatusCode)
                     {

@@ -89,8 +89,7 @@ namespace RouterGuard.Model.Settings
 
         public override bool IsSettingIgnored()
         {
-            // The second argument is the default returned when nothing is stored for this setting
-            // type.
+            // The second argument is skipCache: false reads the cached list, not the file.
             return _storageService.GetIgnoredSetting(SettingType, false);
         }
 

@@ -23,7 +23,7 @@ public class MfSetData
     public string MfEmail { get; set; }
 
     /// <summary>
-    /// Read as a JSON number; a quoted value throws, unlike TimeTillLogut.
+    /// Read as a JSON number; a quoted value throws, unlike TimeTillLogout.
     /// </summary>
     [JsonPropertyName("httpsPort")]
     public int HttpsPort { get; set; }

@@ -25,7 +25,7 @@ public class DataLuaResponse
     /// </summary>
     [JsonPropertyName("timeTillLogout")]
     [JsonNumberHandling(JsonNumberHandling.AllowReadingFromString)]
-    public int TimeTillLogut { get; set; }
+    public int TimeTillLogout { get; set; }
 
     [JsonPropertyName("time")]
     public string[] Time { get; set; }
