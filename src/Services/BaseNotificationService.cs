@@ -40,7 +40,7 @@ namespace RouterGuard.Services
 
         private TaskbarIcon? _taskbarIcon;
 
-        private Dictionary<MonitoringStatus, Icon?>? _iconHandles;
+        private Dictionary<MonitoringStatus, Icon?>? _icons;
 
         public event Action<NotificationClosedEventArgs>? NotificationClosed;
 
@@ -93,7 +93,7 @@ namespace RouterGuard.Services
         }
 
         /// <summary>
-        /// Must run after InitIcons, because the initial icon is read from _iconHandles; a missing
+        /// Must run after InitIcons, because the initial icon is read from _icons; a missing
         /// resource leaves no Inactive key and the lookup throws.
         /// </summary>
         protected void ShowNotificationIcon()
@@ -114,7 +114,7 @@ namespace RouterGuard.Services
             _taskbarIcon.ToolTipText = _appName;
 
             _taskbarIcon.DoubleClickCommand = new RelayCommand(DoubleClick);
-            _taskbarIcon.Icon = _iconHandles![MonitoringStatus.Inactive];
+            _taskbarIcon.Icon = _icons![MonitoringStatus.Inactive];
             _taskbarIcon.Visibility = System.Windows.Visibility.Visible;
         }
 
@@ -155,7 +155,7 @@ namespace RouterGuard.Services
         /// </summary>
         protected void UpdateStatusTrayIcon(MonitoringStatus status)
         {
-            _taskbarIcon!.Icon = _iconHandles![status];
+            _taskbarIcon!.Icon = _icons![status];
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace RouterGuard.Services
         /// </summary>
         private void InitIcons()
         {
-            _iconHandles = new Dictionary<MonitoringStatus, Icon?>();
+            _icons = new Dictionary<MonitoringStatus, Icon?>();
 
             AddIconFromResourceUri(MonitoringStatus.Inactive, "pack://application:,,,/RouterGuard;component/Resources/Images/icon.ico");
             AddIconFromResourceUri(MonitoringStatus.Active, "pack://application:,,,/RouterGuard;component/Resources/Images/tray_green.ico");
@@ -181,7 +181,7 @@ namespace RouterGuard.Services
                 using var iconStream = streamResourceInfo.Stream;
                 // Sized to the system small-icon size so the multi-size .ico renders crisp in the
                 // tray.
-                _iconHandles!.Add(key, new Icon(iconStream, System.Windows.Forms.SystemInformation.SmallIconSize));
+                _icons!.Add(key, new Icon(iconStream, System.Windows.Forms.SystemInformation.SmallIconSize));
             }
         }
 

@@ -20,7 +20,7 @@ namespace RouterGuard.Services
     /// </summary>
     public class CallResponseStorageService : IStartable
     {
-        private readonly Dictionary<DataCallType, StorageEndpoint<List<Tuple<DateTime, object>>>> _storageEndpoint;
+        private readonly Dictionary<DataCallType, StorageEndpoint<List<Tuple<DateTime, object>>>> _storageEndpoints;
         private readonly IAbLog _log;
         private readonly IMessageHub _messageHub;
         private readonly AppInformation _appInformation;
@@ -35,13 +35,13 @@ namespace RouterGuard.Services
             _messageHub = messageHub;
             _appInformation = appInformation;
 
-            _storageEndpoint = new Dictionary<DataCallType, StorageEndpoint<List<Tuple<DateTime, object>>>>();
+            _storageEndpoints = new Dictionary<DataCallType, StorageEndpoint<List<Tuple<DateTime, object>>>>();
 
             // One endpoint per enum value, each backed by a file named after the value with the
             // ".response" suffix in the local app-data folder.
             foreach (DataCallType enumValue in Enum.GetValues(typeof(DataCallType)))
             {
-                _storageEndpoint.Add(enumValue,
+                _storageEndpoints.Add(enumValue,
                     new StorageEndpoint<List<Tuple<DateTime, object>>>(
                         _log,
                         ApplicationPathHelper.GetApplicationLocalAppDataPath(_appInformation),
@@ -68,7 +68,7 @@ namespace RouterGuard.Services
             // an eleventh entry pushes out the oldest, keeping at most 10 per call type.
             var list = new LimitedSizeStack<Tuple<DateTime, object>>(10);
 
-            var oldValues = _storageEndpoint[dataCallType].Read();
+            var oldValues = _storageEndpoints[dataCallType].Read();
             foreach (var oldValue in Enumerable.Reverse(oldValues))
             {
                 list.Push(oldValue);
@@ -81,7 +81,7 @@ namespace RouterGuard.Services
 
             // Every value of DataCallType is registered in the constructor, so this lookup always
             // finds an endpoint and a null result comes only from Write itself.
-            return _storageEndpoint[dataCallType]?.Write(list.ToList());
+            return _storageEndpoints[dataCallType]?.Write(list.ToList());
         }
 
         /// <summary>

@@ -282,67 +282,67 @@ namespace RouterGuard.Services
             }
         }
 
-        private static NetDevResponse MapToNetResponse(NetDevResponseOLD netResponseold)
+        private static NetDevResponse MapToNetResponse(NetDevResponseOLD oldResponse)
         {
             NetDevResponse newResponse = new NetDevResponse();
-            newResponse.Hide = netResponseold.Hide;
-            newResponse.PID = netResponseold.PID;
-            newResponse.SID = netResponseold.SID;
-            newResponse.Time = netResponseold.Time;
+            newResponse.Hide = oldResponse.Hide;
+            newResponse.PID = oldResponse.PID;
+            newResponse.SID = oldResponse.SID;
+            newResponse.Time = oldResponse.Time;
             newResponse.Data = new NetDevData();
-            newResponse.Data.Initial = netResponseold.Data.Initial;
-            newResponse.Data.IpClient = netResponseold.Data.IpClient;
-            newResponse.Data.IsRepeater = netResponseold.Data.IsRepeater;
-            newResponse.Data.TitleDeviceDel = netResponseold.Data.TitleDeviceDel;
-            newResponse.Data.FboxOther = netResponseold.Data.FboxOther;
-            newResponse.Data.Fbox = netResponseold.Data.Fbox;
-            newResponse.Data.BackToPage = netResponseold.Data.BackToPage;
-            newResponse.Data.IsPowerLine = netResponseold.Data.IsPowerLine;
-            newResponse.Data.TitleDeviceAdd = netResponseold.Data.TitleDeviceAdd;
-            newResponse.Data.FBoxTitle = netResponseold.Data.FBoxTitle;
-            newResponse.Data.NexusClient = netResponseold.Data.NexusClient;
-            newResponse.Data.Passive = netResponseold
+            newResponse.Data.Initial = oldResponse.Data.Initial;
+            newResponse.Data.IpClient = oldResponse.Data.IpClient;
+            newResponse.Data.IsRepeater = oldResponse.Data.IsRepeater;
+            newResponse.Data.TitleDeviceDel = oldResponse.Data.TitleDeviceDel;
+            newResponse.Data.FboxOther = oldResponse.Data.FboxOther;
+            newResponse.Data.Fbox = oldResponse.Data.Fbox;
+            newResponse.Data.BackToPage = oldResponse.Data.BackToPage;
+            newResponse.Data.IsPowerLine = oldResponse.Data.IsPowerLine;
+            newResponse.Data.TitleDeviceAdd = oldResponse.Data.TitleDeviceAdd;
+            newResponse.Data.FBoxTitle = oldResponse.Data.FBoxTitle;
+            newResponse.Data.NexusClient = oldResponse.Data.NexusClient;
+            newResponse.Data.Passive = oldResponse
                 .Data
                 .Passive
-                .Select(pas =>
+                .Select(device =>
                 {
                     return new KnownNetDevice()
                     {
-                        IsActive = pas.IsActive,
-                        Mac = pas.Mac,
-                        Type = pas.Type,
-                        Name = pas.Name,
+                        IsActive = device.IsActive,
+                        Mac = device.Mac,
+                        Type = device.Type,
+                        Name = device.Name,
                         Ipv4 = new IpData()
                         {
-                            Ip = pas.Ipv4,
+                            Ip = device.Ipv4,
                             AddrType = "IPv4"
                         },
                         Ipv6 = new IpData()
                         {
-                            Ip = pas.Ipv6,
+                            Ip = device.Ipv6,
                             AddrType = "IPv6"
                         }
                     };
                 })
                 .ToArray();
-            newResponse.Data.Active = netResponseold
+            newResponse.Data.Active = oldResponse
                 .Data
                 .Active
-                .Select(pas =>
+                .Select(device =>
                 {
                     return new KnownNetDevice()
                     {
-                        IsActive = pas.IsActive,
-                        Mac = pas.Mac,
-                        Type = pas.Type,
-                        Name = pas.Name,
+                        IsActive = device.IsActive,
+                        Mac = device.Mac,
+                        Type = device.Type,
+                        Name = device.Name,
                         Ipv4 = new IpData()
                         {
-                            Ip = pas.Ipv4
+                            Ip = device.Ipv4
                         },
                         Ipv6 = new IpData()
                         {
-                            Ip = pas.Ipv6
+                            Ip = device.Ipv6
                         }
                     };
                 })
@@ -638,7 +638,7 @@ namespace RouterGuard.Services
                             RefreshUserInterfaceClient(call);
                             break;
                         case DataCallType.CallBarringListClient:
-                            CallBarringListClient(call);
+                            CallCallBarringListClient(call);
                             break;
                         case DataCallType.CallListClient:
                             CallCallListClient(call);
@@ -656,7 +656,7 @@ namespace RouterGuard.Services
                             break;
                     }
                 })
-                .ContinueWith(T =>
+                .ContinueWith(task =>
                 {
                     lock (_dataCallTypeQueueLock)
                     {
@@ -772,7 +772,7 @@ namespace RouterGuard.Services
             }
         }
 
-        private void CallBarringListClient(BaseDataCall call)
+        private void CallCallBarringListClient(BaseDataCall call)
         {
             _credentialStorageService.RestoreCredentials(_activeFritzBoxService.UDN, out var username,
                 out var password);
@@ -1117,15 +1117,15 @@ namespace RouterGuard.Services
 
         private void RefreshWifiModel(DataCallType dataCallType, DeviceConnectionType deviceConnectionType)
         {
-            var wifiViewModel = WifiModels.FirstOrDefault(wifiViewModel => wifiViewModel.DeviceConnectionType == deviceConnectionType);
+            var wifiModel = WifiModels.FirstOrDefault(wm => wm.DeviceConnectionType == deviceConnectionType);
 
-            if (wifiViewModel == null)
+            if (wifiModel == null)
             {
-                wifiViewModel = new WifiModel(dataCallType, deviceConnectionType);
-                WifiModels.Add(wifiViewModel);
+                wifiModel = new WifiModel(dataCallType, deviceConnectionType);
+                WifiModels.Add(wifiModel);
             }
 
-            wifiViewModel.Refresh(_wifiConfigurationRawDatas[dataCallType].WLANInfo);
+            wifiModel.Refresh(_wifiConfigurationRawDatas[dataCallType].WLANInfo);
         }
 
         private void RefreshWifiConfiguration()
@@ -1178,11 +1178,11 @@ namespace RouterGuard.Services
 
             var networkDevices = new List<NetworkDevice>();
 
-            var ssid24GHz = WifiModels.FirstOrDefault(wvm => wvm.DeviceConnectionType == DeviceConnectionType.Wifi24)
+            var ssid24GHz = WifiModels.FirstOrDefault(wm => wm.DeviceConnectionType == DeviceConnectionType.Wifi24)
                             ?.Ssid ?? string.Empty;
-            var ssid5GHz = WifiModels.FirstOrDefault(wvm => wvm.DeviceConnectionType == DeviceConnectionType.Wifi5)
+            var ssid5GHz = WifiModels.FirstOrDefault(wm => wm.DeviceConnectionType == DeviceConnectionType.Wifi5)
                             ?.Ssid ?? string.Empty;
-            var ssidGuest = WifiModels.FirstOrDefault(wvm => wvm.DeviceConnectionType == DeviceConnectionType.GuestWifi)
+            var ssidGuest = WifiModels.FirstOrDefault(wm => wm.DeviceConnectionType == DeviceConnectionType.GuestWifi)
                              ?.Ssid ?? string.Empty;
 
             _log?.Debug("ssidGuest:" + ssidGuest + " ssid5GHz:" + ssid5GHz + " ssid24GHz:" + ssid24GHz);

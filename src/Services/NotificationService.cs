@@ -272,11 +272,9 @@ namespace RouterGuard.Services
 
       // The query is lazy; each Any, Count and Max in the checks re-evaluates it against the
       // copied entries.
-      var filteredLogEntries = logEntries.Where(
+      return logEntries.Where(
         entry => !ignoredDevices.Any(x => x.Mac.Equals(entry.MacAddress) || x.Ip.Equals(entry.IPAddress))).Where(
         entry => !_storageService.IsLogEntryFromOwnIPAddress(entry));
-
-      return filteredLogEntries;
     }
 
 

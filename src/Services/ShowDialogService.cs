@@ -44,7 +44,7 @@ public class ShowDialogService : IStartable
 			{
 				// WifiDisconnect and SetWifiPassphrase read DeviceConnectionType.Value, so a
 				// message without it throws here and is only logged.
-				UserControl viewModel = showDialog.DialogType switch
+				UserControl dialog = showDialog.DialogType switch
 				{
 					DialogType.CredentialError => CreateDialog<CredentialErrorDialogView>(new CredentialErrorDialogViewModel(_log, _messageHub)),
 					DialogType.ConnectionError => CreateDialog<ConnectionErrorDialogView>(new ConnectionErrorDialogViewModel(_log, _messageHub)),
@@ -60,7 +60,7 @@ public class ShowDialogService : IStartable
 
 				// Published on App.MessageHub rather than the injected hub, so the receiver must
 				// listen there.
-				App.MessageHub.Publish(new ShowDialogMessage(showDialog.DialogType, viewModel));
+				App.MessageHub.Publish(new ShowDialogMessage(showDialog.DialogType, dialog));
 			}
 			catch (Exception e)
 			{
@@ -76,9 +76,7 @@ public class ShowDialogService : IStartable
 	/// </summary>
 	public static UserControl CreateDialog<T>(RouterGuardBaseViewModel viewModel) where T : UserControl, new()
 	{
-		T view = new() { DataContext = viewModel };
-
-		return view;
+		return new T { DataContext = viewModel };
 	}
 
 	public void Start()

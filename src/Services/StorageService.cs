@@ -31,13 +31,13 @@ public class StorageService : IStartable
     /// <summary>
     /// Set from the UDN of the Connect message, so every router gets its own file.
     /// </summary>
-    private string _routerName; // will be used as file name
+    private string _routerUdn; // will be used as file name
 
     private readonly List<SettingType> _ignoredSettingCache = [];
     private readonly List<NotificationType> _ignoredNotificationCache = [];
     private readonly List<NetworkDevice> _ignoredDevicesCache = [];
     private readonly List<NotificationModel> _notificationModelsCache = [];
-    private readonly List<IPHistory> _iPHistoriesCache = [];
+    private readonly List<IPHistory> _ipHistoriesCache = [];
     private StorageEndpoint<Storage> _storageEndpoint;
     /// <summary>
     /// Static, so all instances share it. Every file access takes it because each write reads the
@@ -88,7 +88,7 @@ public class StorageService : IStartable
         }
 
         // Works on a copy and swaps the cache only after the file is written.
-        var histories = new List<IPHistory>(_iPHistoriesCache);
+        var histories = new List<IPHistory>(_ipHistoriesCache);
         var historyToDelete = new List<string>();
         foreach (var history in histories)
         {
@@ -117,8 +117,8 @@ public class StorageService : IStartable
         // The whole cache is replaced rather than merged, so the cache ends up the same as the
         // file.
         WriteIPHistoriesToFile(histories);
-        _iPHistoriesCache.Clear();
-        _iPHistoriesCache.AddRange(histories);
+        _ipHistoriesCache.Clear();
+        _ipHistoriesCache.AddRange(histories);
 
     }
 
@@ -183,7 +183,7 @@ public class StorageService : IStartable
 
     public List<IPHistory> GetIPHistories(bool skipCache = false)
     {
-        return skipCache ? ReadIPHistoriesFromFile() : _iPHistoriesCache;
+        return skipCache ? ReadIPHistoriesFromFile() : _ipHistoriesCache;
     }
 
     public void SetIgnoredSetting(SettingType type, bool ignore)
@@ -389,7 +389,7 @@ public class StorageService : IStartable
 
     public void ResetIPHistory()
     {
-        _iPHistoriesCache.Clear();
+        _ipHistoriesCache.Clear();
         WriteIPHistoriesToFile([]);
         _log?.Info("IP History reseted");
     }
@@ -405,7 +405,7 @@ public class StorageService : IStartable
             return false;
         }
 
-        var ipHistory = _iPHistoriesCache.FirstOrDefault(x => x.IPAddress.Equals(entry.IPAddress));
+        var ipHistory = _ipHistoriesCache.FirstOrDefault(x => x.IPAddress.Equals(entry.IPAddress));
         if (ipHistory == null)
         {
             return false;
@@ -476,16 +476,16 @@ public class StorageService : IStartable
         {
             // The UDN is used as the file name: "<UDN>.json" in the application's local app data
             // folder.
-            _routerName = obj.UDN;
+            _routerUdn = obj.UDN;
             _storageEndpoint = new StorageEndpoint<Storage>(_log,
-                ApplicationPathHelper.GetApplicationLocalAppDataPath(_appInformation), _routerName + ".json");
+                ApplicationPathHelper.GetApplicationLocalAppDataPath(_appInformation), _routerUdn + ".json");
 
             InitStorage();
             // Opens a history span for every own address in the subnet that is already in use at
             // connect time. No addresses are ended.
             UpdateIPHistory(new(new List<IPAddress>(), obj.OwnIpsInSubnet, DateTime.Now));
 
-            _log?.Info("Storage Service initialized: " + _routerName);
+            _log?.Info("Storage Service initialized: " + _routerUdn);
         }
         catch (Exception ex)
         {
@@ -533,7 +533,7 @@ public class StorageService : IStartable
         _ignoredNotificationCache.Clear();
         _ignoredDevicesCache.Clear();
         _notificationModelsCache.Clear();
-        _iPHistoriesCache.Clear();
+        _ipHistoriesCache.Clear();
 
         var settings = ReadIgnoredSettingsFromFile();
         foreach (var setting in settings)
@@ -770,8 +770,8 @@ public class StorageService : IStartable
             }
         }
         WriteIPHistoriesToFile(ipHistories);
-        _iPHistoriesCache.Clear();
-        _iPHistoriesCache.AddRange(ipHistories);
+        _ipHistoriesCache.Clear();
+        _ipHistoriesCache.AddRange(ipHistories);
     }
 
     private void InitAndCheckForRunningIPHistories()
@@ -786,7 +786,7 @@ public class StorageService : IStartable
         }
         WriteIPHistoriesToFile(ipHistories);
         // The cache is added to, not cleared, here. InitStorage has emptied it before.
-        _iPHistoriesCache.AddRange(ipHistories);
+        _ipHistoriesCache.AddRange(ipHistories);
     }
 
     private List<IPHistory> ReadIPHistoriesFromFile()
