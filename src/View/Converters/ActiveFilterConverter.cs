@@ -22,19 +22,19 @@ namespace RouterGuard.View.Converters {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture) {
             // With no value, the no-filter text is used and formatted with 0.
             string markUp = "RouterGuard.Filter.NoFilterActive";
-            int returnValue = 0;
+            int activeFilterCount = 0;
             if (value != null) {
                 // The unboxing cast throws if the bound value is anything other than a boxed int.
-                returnValue = (int)value;
-                if (returnValue > 0) {
+                activeFilterCount = (int)value;
+                if (activeFilterCount > 0) {
                     // Exactly 1 selects the singular text; any larger count selects the plural key
                     // as it is spelled here.
-                    markUp = returnValue > 1 ? "RouterGuard.Filter.MulitpleFilterActive" : "RouterGuard.Filter.OneFilterActive";
+                    markUp = activeFilterCount > 1 ? "RouterGuard.Filter.MulitpleFilterActive" : "RouterGuard.Filter.OneFilterActive";
                 }
             }
             // The translation may contain {0}, which receives the count; a malformed placeholder
             // makes string.Format throw.
-            return string.Format(AbstractApplication.Language.GetTranslation(markUp), returnValue);
+            return string.Format(AbstractApplication.Language.GetTranslation(markUp), activeFilterCount);
         }
 
         /// <summary>

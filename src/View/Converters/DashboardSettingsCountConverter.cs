@@ -110,7 +110,7 @@ namespace RouterGuard.View.Converters {
         /// </summary>
         /// <param name="textBlock">Text block to add translation to</param>
         /// <param name="translationKey">Translation key to add</param>
-        private void AddTranslation(TextBlock textBlock, string translationKey, string runSettingsStyle) {
+        private void AddTranslation(TextBlock textBlock, string translationKey, string runStyle) {
             // Blank keys are skipped so that no empty run with an unresolved reference is added.
             if (string.IsNullOrWhiteSpace(translationKey)) {
                 return;
@@ -118,7 +118,7 @@ namespace RouterGuard.View.Converters {
             var run = new Run();
             // SetResourceReference looks the style up dynamically, so theme changes apply without
             // rebuilding the TextBlock.
-            run.SetResourceReference(Run.StyleProperty, runSettingsStyle);
+            run.SetResourceReference(Run.StyleProperty, runStyle);
             // The text is a dynamic resource reference, so switching the language updates the run
             // in place.
             run.SetResourceReference(Run.TextProperty, translationKey);

@@ -36,12 +36,12 @@ namespace RouterGuard.View.Converters {
             }
 
             // White is used when no online state is passed.
-            var brushKey = Brushes.White;
+            var foreground = Brushes.White;
             if (values.Length == 2 && values[1] is bool isOnline) {
-                var brush = isOnline ? "DashbboardView.Wifi.Active" : "DashbboardView.Wifi.Inactive";
+                var brushKey = isOnline ? "DashbboardView.Wifi.Active" : "DashbboardView.Wifi.Inactive";
                 // A missing resource makes the as cast give null, so the icon gets no foreground
                 // brush.
-                brushKey = Application.Current.TryFindResource(brush) as SolidColorBrush;
+                foreground = Application.Current.TryFindResource(brushKey) as SolidColorBrush;
             }
 
             switch (type) {
@@ -49,26 +49,26 @@ namespace RouterGuard.View.Converters {
                 case DeviceConnectionType.Wifi24:
                     return new WifiIcon {
                         Text = "2.4",
-                        Foreground = brushKey
+                        Foreground = foreground
                     };
                 case DeviceConnectionType.Wifi5:
                     return new WifiIcon {
                         Text = "5",
-                        Foreground = brushKey
+                        Foreground = foreground
                     };
                 case DeviceConnectionType.GuestWifi:
                     return new WifiIcon {
                         Text = "G",
-                        Foreground = brushKey
+                        Foreground = foreground
                     };
                 // Unknown Wi-Fi shows the icon without a band label.
                 case DeviceConnectionType.UnknownWifi:
                     return new WifiIcon {
-                        Foreground = brushKey
+                        Foreground = foreground
                     };
                 case DeviceConnectionType.Cable:
                     return new LanIcon {
-                        Foreground = brushKey,
+                        Foreground = foreground,
                     };
                 // Any other connection type, including new enum members, shows no icon.
                 default:

@@ -20,9 +20,9 @@ namespace RouterGuard.View.Converters {
             if (value is null || parameter is null) {
                 return "";
             }
-            string tParameter = parameter.ToString();
+            string enumTypeName = parameter.ToString();
             // Check if Log Type value is passed
-            if (tParameter.Equals("LogType")) {
+            if (enumTypeName.Equals("LogType")) {
                 // The cast throws if the value is not a LogType, and that happens outside the try
                 // block.
                 LogType logType = (LogType)value;
@@ -35,7 +35,7 @@ namespace RouterGuard.View.Converters {
                     // fallback text.
                     return logType;
                 }
-            } else if (tParameter.Equals("DeviceConnectionType")) {
+            } else if (enumTypeName.Equals("DeviceConnectionType")) {
                 // The cast happens outside the try block, so a wrong value type is not caught
                 // here.
                 DeviceConnectionType deviceConnectionType = (DeviceConnectionType)value;
@@ -44,7 +44,7 @@ namespace RouterGuard.View.Converters {
                 } catch (Exception) {
                     return deviceConnectionType;
                 }
-            } else if (tParameter.Equals("ColorScheme")) {
+            } else if (enumTypeName.Equals("ColorScheme")) {
                 // The key pattern has no .Name suffix here, unlike the LogType key.
                 ColorScheme colorScheme = (ColorScheme)value;
                 try {
