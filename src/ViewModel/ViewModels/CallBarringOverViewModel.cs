@@ -150,9 +150,7 @@ namespace RouterGuard.ViewModel.ViewModels
 
             // A null filter list shows everything. The item must pass at least one active filter
             // whose type it matches.
-            var show = _presetFilterTypeViewModels?.Any(pft => pft.ShowType(call.Type) && pft.IsActive) ?? true;
-
-            e.Accepted = show;
+            e.Accepted = _presetFilterTypeViewModels?.Any(pft => pft.ShowType(call.Type) && pft.IsActive) ?? true;
         }
 
         protected override void RefreshPresetFilterTypeViewModels()
@@ -180,9 +178,9 @@ namespace RouterGuard.ViewModel.ViewModels
                 {
                     if (phonebook.Contacts != null)
                     {
-                        foreach (var call in phonebook.Contacts)
+                        foreach (var contact in phonebook.Contacts)
                         {
-                            callList.Add(_callFactory.Invoke(call));
+                            callList.Add(_callFactory.Invoke(contact));
                         }
                     }
                 }

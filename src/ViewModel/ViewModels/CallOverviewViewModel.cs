@@ -42,25 +42,25 @@ public class CallOverviewViewModel : CallLoadingBaseViewModel<CallViewModel, Cal
     }
     
     /// <summary>
-    /// <see cref="SortableViewModelBase{CallViewModel}.PrepareFilterViewModels"/>
+    /// <see cref="CallLoadingBaseViewModel{VM, T}.PrepareFilterViewModels"/>
     /// </summary>
     protected override List<BasePresetFilterTypeViewModel<CallType>> PrepareFilterViewModels()
     {
         // One filter per call type, all active at start, so every call is shown until the user
         // unticks a type.
-        var pfvms = new List<BasePresetFilterTypeViewModel<CallType>>();
+        var presetFilterTypeViewModels = new List<BasePresetFilterTypeViewModel<CallType>>();
 
         // General - CallPresetFilterTypes, all enabled and initial active
-        foreach (var presetFilerType in Enum.GetValues(typeof(CallType)).Cast<CallType>())
+        foreach (var callType in Enum.GetValues(typeof(CallType)).Cast<CallType>())
         {
-            pfvms.Add(new CallTypePresetFilterTypeViewModel(presetFilerType, true, PresetFilterTypeChanged));
+            presetFilterTypeViewModels.Add(new CallTypePresetFilterTypeViewModel(callType, true, PresetFilterTypeChanged));
         }
         
-        return pfvms;
+        return presetFilterTypeViewModels;
     }
     
     /// <summary>
-    /// <see cref="SortableViewModelBase{CallViewModel}.ViewModels_Filter"/>
+    /// <see cref="CallLoadingBaseViewModel{VM, T}.ViewModels_Filter"/>
     /// </summary>
     protected override void ViewModels_Filter(object sender, FilterEventArgs e)
     {

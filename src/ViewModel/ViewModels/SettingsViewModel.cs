@@ -67,7 +67,7 @@ namespace RouterGuard.ViewModel.ViewModels
                 {
                     // 0.5 is the lowest interval accepted. The constructor clamps stored values up
                     // to the same floor.
-                    if (value >= 0.5 && value <= double.MaxValue)
+                    if (value >= Constants.MinimumPollingInterval && value <= double.MaxValue)
                     {
                         _appSettings.PollingInterval = value;
                         Logger?.Info($"Polling interval changed to {value}");
@@ -88,7 +88,7 @@ namespace RouterGuard.ViewModel.ViewModels
                 {
                     // The duration is in whole minutes with a minimum of 1. Zero or negative
                     // values are rejected and the control reverts.
-                    if (value >= 1 && value <= int.MaxValue)
+                    if (value >= Constants.MinimumTryToConnectDuration && value <= int.MaxValue)
                     {
                         _appSettings.TryToConnectDurationMin = value;
                         Logger?.Info($"Try to connect duration changed to {value}");
@@ -192,9 +192,9 @@ namespace RouterGuard.ViewModel.ViewModels
 
             // This repairs older or hand-edited settings below the floor that the PollingInterval
             // setter enforces.
-            if (_appSettings.PollingInterval < 0.5)
+            if (_appSettings.PollingInterval < Constants.MinimumPollingInterval)
             {
-                _appSettings.PollingInterval = 0.5;
+                _appSettings.PollingInterval = Constants.MinimumPollingInterval;
                 SaveSettings();
             }
 
@@ -340,7 +340,7 @@ namespace RouterGuard.ViewModel.ViewModels
         private List<string> GetAdditionalFiles()
         {
             // Only the top level of the local app-data folder is searched, not its subfolders.
-            return Directory.GetFiles(Path.Combine(ApplicationPathHelper.GetApplicationLocalAppDataPath(AppInformation)), "*.response").ToList();
+            return Directory.GetFiles(ApplicationPathHelper.GetApplicationLocalAppDataPath(AppInformation), "*.response").ToList();
         }
     }
 }
